@@ -1,0 +1,106 @@
+using Zalvevan.AiSports.Common;
+using Zalvevan.AiSports.Inferences.Things;
+using Zalvevan.AiSports.Postures;
+using Zalvevan.AiSports.Postures.Things;
+
+namespace PostureRules
+{
+    /// <summary>
+    /// 实现规则 判断拍侧面时的方向
+    /// </summary>
+    internal class CameraViewRuleChecker : PostureRuleChecker
+    {
+        #region 构建
+        public CameraViewRuleChecker(CalcBaseRule rule, float criticalScore)
+            : base(criticalScore)
+        {
+            if (rule == null)
+                throw new ArgumentNullException(nameof(rule));
+            if (rule is not CalcCameraViewRule)
+                throw new ArgumentException(rule.Name + " 无法被转换到激活函数规则 CalcCameraViewRule");
+            CameraViewRule = (CalcCameraViewRule)rule;
+        }
+        public CameraViewRuleChecker(CalcCameraViewRule rule, float criticalScore = 0.3f)
+            : base(criticalScore)
+        {
+            ArgumentNullException.ThrowIfNull(rule);
+            CameraViewRule = rule;
+        }
+        #endregion
+
+        #region 判断方向逻辑
+        /// <summary>
+        /// 规则名称
+        /// </summary>
+        private const string CalcName = InferenceConst.CalcCameraView;
+
+        /// <summary>
+        /// 规则属性
+        /// </summary>
+        public CalcCameraViewRule? CameraViewRule { get; set; }
+        /// <summary>
+        /// 角度逻辑名称
+        /// </summary>
+        public override string RuleName => CalcName;
+
+        /// <summary>
+        /// 计算相机拍摄位置
+        /// </summary>
+        /// <param name="human"></param>
+        /// <returns></returns>
+        internal string? ClassifyCameraView(Human human)
+        {
+            // 坐标系统转换
+            var transBuilder = new HumanRotator();
+            var tramHuman = transBuilder.RotateToUpright(human);
+
+            // 定位三个部位 两个肩膀 一个鼻子
+            var leftKeypoint = this.FindKeypoint(tramHuman, KeypointName.LEFT_SHOULDER, true);
+            var firstKeypoint = this.FindKeypoint(tramHuman, KeypointName.RIGHT_SHOULDER, true);
+            var midKeypoint = this.FindKeypoint(tramHuman, KeypointName.NOSE, true);
+            if (leftKeypoint == null || firstKeypoint == null || midKeypoint == null)
+                return null;
+
+            // 判断朝向
+            var solupTo = Math.Min(leftKeypoint.X, firstKeypoint.X);
+            var solupFrom = Math.Max(leftKeypoint.X, firstKeypoint.X);
+            if (midKeypoint.X >= solupTo && midKeypoint.X <= solupFrom)
+            {
+                if (leftKeypoint.X > firstKeypoint.X)
+                    return CameraPosition.Right;
+                else
+                    return CameraPosition.Left;
+            }
+            else if (midKeypoint.X >= solupFrom)
+                return CameraPosition.OppositeLeft;
+            else
+                return CameraPosition.OppositeRight;
+        }
+
+        /// <summary>
+        /// 判断人体是否符合规则逻辑
+        /// </summary>
+        /// <param name="human">要判断的人体</param>
+        /// <returns></returns>
+        /// <exception cref="ArgumentNullException"><paramref name="human"/> 为空</exception>
+        /// <exception cref="NullReferenceException"><see cref="CameraViewRule"/> 为空</exception>
+        public override bool Evaluate(Human human)
+        {
+            if (human == null)
+                throw new ArgumentNullException(nameof(human));
+            if (this.CameraViewRule == null)
+                throw new NullReferenceException("当前的过滤器规则为空。");
+
+            var angleRule = this.CameraViewRule;
+
+            // 判断朝向
+            var cameraView = this.ClassifyCameraView(human);
+            var onCheck = angleRule.Position == cameraView;
+            if (onCheck != true)
+                DebugTracker.Output("判断失败" + angleRule.Name, "", angleRule.Position, cameraView);
+
+            return onCheck;
+        }
+        #endregion
+    }
+}

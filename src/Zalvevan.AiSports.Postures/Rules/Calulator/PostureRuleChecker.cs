@@ -1,0 +1,90 @@
+using Zalvevan.AiSports.Common;
+using Zalvevan.AiSports.Inferences.Things;
+using Zalvevan.AiSports.Postures.Things;
+
+namespace PostureRules
+{
+    /// <summary>
+    /// 提供规则基础类。
+    /// </summary>
+    internal abstract class PostureRuleChecker(float criticalScore)
+    {
+        /// <summary>
+        /// 规则名称
+        /// </summary>
+        public abstract string RuleName { get; }
+
+        /// <summary>
+        /// 判断关键点的临界阈值，低于该阈值则人体姿态判断不通过
+        /// </summary>
+        public float Threshold { get; set; } = criticalScore;
+
+        public abstract bool Evaluate(Human human);
+
+        protected Keypoint? FindKeypoint(IEnumerable<Keypoint> keypoints, string keyName, bool checkCritical = false)
+        {
+            if (keypoints == null || !keypoints.Any())
+                throw new ArgumentNullException(nameof(keypoints));
+            if (string.IsNullOrWhiteSpace(keyName))
+                throw new ArgumentNullException(nameof(keyName));
+
+            var key = keypoints.FirstOrDefault(x => x.Name.Equals(keyName, StringComparison.OrdinalIgnoreCase));
+            if (key != null)
+                return key;
+
+            DebugTracker.Output(this.RuleName, "无法在身体姿态中找到关键点【{0}】.", keyName);
+
+            return null;
+        }
+
+        protected Keypoint? FindKeypoint(Human human, string keyName, bool checkCritical = false)
+        {
+            return FindKeypoint(human.Keypoints!, keyName, checkCritical);
+        }
+
+
+        /// <summary>
+        /// 创建规则
+        /// </summary>
+        /// <param name="rule"></param>
+        /// <param name="criticalScore"></param>
+        /// <returns></returns>
+        /// <exception cref="ArgumentNullException"></exception>
+        /// <exception cref="NotSupportedException"></exception>
+        public static PostureRuleChecker CreateRule(CalcBaseRule rule, float criticalScore)
+        {
+            if (rule == null)
+                throw new ArgumentNullException(nameof(rule));
+
+            switch (rule.Calc)
+            {
+                case InferenceConst.CalcLogicAnd:
+                    return new LogicAndEvaluator(rule, criticalScore);
+                case InferenceConst.CalcLogicOr:
+                    return new LogicOrEvaluator(rule, criticalScore);
+                case InferenceConst.CalcLogicNot:
+                    return new LogicNotEvaluator(rule, criticalScore);
+                case InferenceConst.CalcAngle:
+                    return new AngleRuleChecker(rule, criticalScore);
+                case InferenceConst.CalcCameraView:
+                    return new CameraViewRuleChecker(rule, criticalScore);
+                case InferenceConst.CalcWhole:
+                    return new WholeRuleChecker(rule, criticalScore);
+                case InferenceConst.CalcHorizontal:
+                    return new HorizontalRuleEvaluator(rule, criticalScore);
+                case InferenceConst.CalcVertical:
+                    return new VerticalRuleChecker(rule, criticalScore);
+                case InferenceConst.CalcLie:
+                    return new LieRuleEvaluator(rule, criticalScore);
+                case InferenceConst.CalcStand:
+                    return new StandRuleChecker(rule, criticalScore);
+                case InferenceConst.CalcCollide:
+                    return new CollideRuleEvaluator(rule, criticalScore);
+                case InferenceConst.CalcPosition:
+                    return new PositionRuleEvaluator(rule, criticalScore);
+            }
+
+            throw new NotSupportedException($"不支持的计算方式，CalcRule的Calc属性 {rule.Name} 必须使用其中一种计算方式：{InferenceConst.CalcAngle}|{InferenceConst.CalcCameraView}");
+        }
+    }
+}
