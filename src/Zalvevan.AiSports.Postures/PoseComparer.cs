@@ -1,7 +1,6 @@
 using Zalvevan.AiSports.Inferences.Abstractions;
 using Zalvevan.AiSports.Inferences.Things;
 using Zalvevan.AiSports.Postures.Abstractions;
-using Zalvevan.AiSports.Postures.Dos;
 using Zalvevan.AiSports.Postures.Things;
 namespace PostureRules;
 
@@ -174,7 +173,7 @@ class PoseComparer : IPoseComparer
                     var ekeypoints = keypoints;
                     if (prefix is not null)
                     {
-                        ekeypoints = keypoints.Where(x => x.StartsWith(prefix)).ToArray();
+                        ekeypoints = keypoints.Where(x => !x.StartsWith(prefix)).ToArray();
                     }
                     {
                         scorePart = new PoseSimilarityPartItem()

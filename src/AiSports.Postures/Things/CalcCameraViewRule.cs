@@ -15,7 +15,7 @@ public class CalcCameraViewRule : CalcBaseRule
     /// 摄像头位置
     /// </summary>
     public string Position { get => _position; set => _position = value; }
-    private string _position = PoseRules.CameraPositions.Front;
+    private string _position = CameraView.Front;
 
     public CalcCameraViewRule() : base(RuleCalculator.RuleKeys.CameraView, "判断摄像头拍摄角度")
     {
@@ -40,10 +40,10 @@ public class CalcCameraViewRule : CalcBaseRule
         //获取支持列表
         var values = new[]
         {
-            PoseRules.CameraPositions.Front,
-            PoseRules.CameraPositions.Normal,
-            PoseRules.CameraPositions.Left,
-            PoseRules.CameraPositions.Right
+            CameraView.Front,
+            CameraView.Back,
+            CameraView.Left,
+            CameraView.Right
         };
         //检查支持列表中是否包含
         if (!values.Contains(Position))

@@ -65,7 +65,7 @@ public class CalcPositionRule : CalcBaseRule
         var targets = new[]
         {
             PosePositions.Above,
-            PosePositions.Center,
+            PosePositions.Below,
             PosePositions.Left,
             PosePositions.Right
         };

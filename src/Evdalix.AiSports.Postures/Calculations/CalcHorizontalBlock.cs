@@ -60,7 +60,7 @@ internal class HorizontalRuleEvaluator : PostureRuleChecker
 
         if (string.IsNullOrWhiteSpace(rule.CenterKey))
         {
-            centerKey = CalcBlockKeys.CalibrationCenter;
+            centerKey = ComputeZeroKey;
 
             var left = FindKeypoint(human, rule.LeftKey, false);
             var right = FindKeypoint(human, rule.RightKey, false);
@@ -128,7 +128,7 @@ internal class HorizontalRuleEvaluator : PostureRuleChecker
 
         result = IsHorizontal(human);
 
-        if (human.Keypoints.Any(k => k.Name.StartsWith(CalcBlockKeys.CalibrationCenter)))
+        if (human.Keypoints.Any(k => k.Name.StartsWith(ComputeZero)))
         {
             human.Keypoints.RemoveAt(human.Keypoints.Count - 1);
         }

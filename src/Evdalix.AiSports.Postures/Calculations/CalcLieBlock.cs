@@ -61,9 +61,9 @@ internal class LieRuleEvaluator : PostureRuleChecker
 
         var horizontalRule = new CalcHorizontalRule()
         {
-            CenterKey = KeypointNames.LowerBody,
-            LeftKey = KeypointNames.Hip,
-            RightKey = KeypointNames.RightKnee,
+            CenterKey = KeypointNames.LeftHip,
+            LeftKey = KeypointNames.LeftShoulder,
+            RightKey = KeypointNames.LeftKnee,
 
             Offset = rule.Offset
         };
@@ -73,9 +73,9 @@ internal class LieRuleEvaluator : PostureRuleChecker
         if (!evaluator.Evaluate(human))
             return false;
 
-        horizontalRule.CenterKey = KeypointNames.Hip;
-        horizontalRule.LeftKey = KeypointNames.LeftFoot;
-        horizontalRule.RightKey = KeypointNames.LowerBody;
+        horizontalRule.CenterKey = KeypointNames.LeftKnee;
+        horizontalRule.LeftKey = KeypointNames.LeftHip;
+        horizontalRule.RightKey = KeypointNames.LeftAnkle;
 
         if (!evaluator.Evaluate(human))
             return false;
@@ -94,8 +94,8 @@ internal class LieRuleEvaluator : PostureRuleChecker
 
         var horizontalRule = new CalcHorizontalRule()
         {
-            CenterKey = KeypointNames.LowerBody,
-            LeftKey = KeypointNames.Hip,
+            CenterKey = KeypointNames.RightHip,
+            LeftKey = KeypointNames.RightShoulder,
             RightKey = KeypointNames.RightKnee,
 
             Offset = rule.Offset
@@ -106,9 +106,9 @@ internal class LieRuleEvaluator : PostureRuleChecker
         if (!evaluator.Evaluate(human))
             return false;
 
-        horizontalRule.CenterKey = KeypointNames.LeftHip;
-        horizontalRule.LeftKey = KeypointNames.LeftFoot;
-        horizontalRule.RightKey = KeypointNames.RightHip;
+        horizontalRule.CenterKey = KeypointNames.RightKnee;
+        horizontalRule.LeftKey = KeypointNames.RightHip;
+        horizontalRule.RightKey = KeypointNames.RightAnkle;
 
         if (!evaluator.Evaluate(human))
             return false;

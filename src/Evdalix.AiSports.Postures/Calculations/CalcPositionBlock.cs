@@ -94,16 +94,16 @@ internal class PositionRuleEvaluator : PostureRuleChecker
         var result = false;
         switch (foreign.Position)
         {
-            case PositionDirection.Lower:
+            case PosePositions.Above:
                 result = position.Y < reference.Y && Math.Abs(reference.Y - position.Y) >= scope;
                 break;
-            case PositionDirection.Higher:
+            case PosePositions.Below:
                 result = position.Y > reference.Y && Math.Abs(reference.Y - position.Y) >= scope;
                 break;
-            case PositionDirection.Left:
+            case PosePositions.Left:
                 result = position.X < reference.X && Math.Abs(reference.X - position.X) >= scope;
                 break;
-            case PositionDirection.Right:
+            case PosePositions.Right:
                 result = position.X > reference.X && Math.Abs(reference.X - position.X) >= scope;
                 break;
             default:

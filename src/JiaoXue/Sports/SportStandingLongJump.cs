@@ -2,7 +2,7 @@ using SixLabors.ImageSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evdalix.Common;
+using Yunzhi.Common;
 using Zalvevan.AiSports.Common;
 using Zalvevan.AiSports.Inferences.Implement;
 using Zalvevan.AiSports.Inferences.Things;

@@ -12,6 +12,25 @@ namespace PostureRules
     /// </summary>
     internal class RuleCalculator : ICalculator
     {
+        /// <summary>
+        /// 规则类型名称
+        /// </summary>
+        public static class RuleKeys
+        {
+            public const string LogicAnd = InferenceConst.CalcLogicAnd;
+            public const string LogicNot = InferenceConst.CalcLogicNot;
+            public const string LogicOr = InferenceConst.CalcLogicOr;
+            public const string Lie = InferenceConst.CalcLie;
+            public const string Angle = InferenceConst.CalcAngle;
+            public const string CameraView = InferenceConst.CalcCameraView;
+            public const string Whole = InferenceConst.CalcWhole;
+            public const string Stand = InferenceConst.CalcStand;
+            public const string Horizontal = InferenceConst.CalcHorizontal;
+            public const string Vertical = InferenceConst.CalcVertical;
+            public const string Collide = InferenceConst.CalcCollide;
+            public const string Position = InferenceConst.CalcPosition;
+        }
+
         private float _threshold;
 
         /// <summary>

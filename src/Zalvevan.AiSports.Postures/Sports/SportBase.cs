@@ -2,7 +2,7 @@ using PostureRules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evdalix.Common;
+using Yunzhi.Common;
 using Zalvevan.AiSports.Inferences.Abstractions;
 using Zalvevan.AiSports.Inferences.Things;
 using Zalvevan.AiSports.Postures.Things;

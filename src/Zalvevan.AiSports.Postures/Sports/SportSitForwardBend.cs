@@ -1,4 +1,4 @@
-using Evdalix.Common;
+using Yunzhi.Common;
 using SixLabors.ImageSharp;
 using Zalvevan.AiSports.Common;
 using Zalvevan.AiSports.Inferences.Implement;

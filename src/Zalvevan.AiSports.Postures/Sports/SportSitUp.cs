@@ -1,4 +1,4 @@
-using Evdalix.Common;
+using Yunzhi.Common;
 using Zalvevan.AiSports.Inferences.Things;
 using Zalvevan.AiSports.Postures.Things;
 using PostureRules;

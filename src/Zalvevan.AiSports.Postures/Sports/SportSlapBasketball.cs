@@ -46,7 +46,7 @@ public class SportSlapBasketball : SportBase
         Equipment = true;
         
         _falling = new TrendTracker(720f);
-        _falling.SetCache(0.015f);
+        _falling.OffsetCoefficient = 0.015f;
     }
 
     #endregion
@@ -89,7 +89,7 @@ public class SportSlapBasketball : SportBase
         {
             var pointLeft = human.Keypoints.FirstOrDefault(keypoint => keypoint.Name == Constants.StrKeyLeftWrist)!;
             var pointRight = human.Keypoints.FirstOrDefault(keypoint => keypoint.Name == Constants.StrKeyRightWrist)!;
-            _falling.SetTarget(things.First().Y);
+            _falling.Track(things.First().Y);
 
             if (IsFalling(pointLeft, thingBoxes) || IsFalling(pointRight, thingBoxes))
             {
@@ -102,7 +102,7 @@ public class SportSlapBasketball : SportBase
 
         if (_statePrev != 2) return;
 
-        var trend = _falling.SetTarget(things.First().Y);
+        var trend = _falling.Track(things.First().Y);
         if (trend == null) return;
 
         if (trend!.Value.Trend == ChangeTrend.FailingToRising)

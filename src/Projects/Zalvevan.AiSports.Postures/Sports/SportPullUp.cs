@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PostureRules;
-using Evdalix.Common;
+using Yunzhi.Common;
 using Zalvevan.AiSports.Common;
 using Zalvevan.AiSports.Inferences.Things;
 using Zalvevan.AiSports.Postures.Abstractions;
@@ -46,14 +46,14 @@ namespace Zalvevan.AiSports.Postures.Sports
                     new CalcPositionRule
                     {
                         Name = "LeftHandTopping",
-                        Position = Position.Up,
+                        Position = PosePositions.Above,
                         PositionKey = Keypoint.Nose,
                         ReferenceKey = Keypoint.LeftWrist,
                     },
                     new CalcPositionRule
                     {
                         Name = "RightHandTopping",
-                        Position = Position.Up,
+                        Position = PosePositions.Above,
                         ReferenceKey = Keypoint.RightWrist,
                     },
                 },

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PostureRules;
-using Evdalix.Common;
+using Yunzhi.Common;
 using Zalvevan.AiSports.Common;
 using Zalvevan.AiSports.Inferences.Things;
 using Zalvevan.AiSports.Postures.Things;

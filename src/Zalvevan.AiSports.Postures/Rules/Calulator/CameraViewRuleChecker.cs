@@ -67,14 +67,14 @@ namespace PostureRules
             if (midKeypoint.X >= solupTo && midKeypoint.X <= solupFrom)
             {
                 if (leftKeypoint.X > firstKeypoint.X)
-                    return CameraPosition.Right;
+                    return CameraView.Front;
                 else
-                    return CameraPosition.Left;
+                    return CameraView.Back;
             }
             else if (midKeypoint.X >= solupFrom)
-                return CameraPosition.OppositeLeft;
+                return CameraView.Left;
             else
-                return CameraPosition.OppositeRight;
+                return CameraView.Right;
         }
 
         /// <summary>

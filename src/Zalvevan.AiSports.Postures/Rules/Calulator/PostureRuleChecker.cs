@@ -21,6 +21,23 @@ namespace PostureRules
 
         public abstract bool Evaluate(Human human);
 
+        protected const string ParameterName = "rule";
+        protected const string ParameterHuman = "human";
+        protected const string IdentifierInvalid = " 无法被转换到当前的激活函数规则";
+        protected const string RuleInvalid = "当前的过滤器规则为空。";
+        protected const string GreaterThanError = "判断失败";
+        protected const string ErrorDetailTracker = "左右脚的小腿和脚掌都不垂直";
+        protected const string ErrorDetailVertical = "三个关键点（上、中、下）不垂直";
+        protected const string ErrorDetailGreater = "有关键点超出范围";
+
+        /// <summary>
+        /// 水平、垂直计算时添加的虚拟中心点的名称前缀及名称
+        /// </summary>
+        protected const string ComputeZero = "compute_zero";
+        protected const string ComputeZeroKey = ComputeZero + "_center";
+
+        protected float GetThreshold() => Threshold;
+
         protected Keypoint? FindKeypoint(IEnumerable<Keypoint> keypoints, string keyName, bool checkCritical = false)
         {
             if (keypoints == null || !keypoints.Any())
