@@ -17,6 +17,14 @@ internal static class Poses
         };
     }
 
+    /// <summary>Seen from the side: each part but the nose stands for both its left_ and right_ keypoint.</summary>
+    public static Human Side(params (string Part, float X, float Y)[] parts)
+    {
+        return Of(parts.SelectMany(p => p.Part == "nose"
+            ? [p]
+            : new[] { ($"left_{p.Part}", p.X, p.Y), ($"right_{p.Part}", p.X, p.Y) }).ToArray());
+    }
+
     /// <summary>Standing upright, facing the camera (its left side on the image's right), arms hanging.</summary>
     public static Human Standing() => Of(
         ("nose", 240, 100), ("left_eye", 250, 90), ("right_eye", 230, 90),
