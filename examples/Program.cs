@@ -19,6 +19,7 @@ using (var recorder = new PoseRcorder(file))
             new Keypoint { Name = Keypoint.LeftShoulder, X = 100, Y = 100 + i * 10, Score = 0.9f },
             new Keypoint { Name = Keypoint.LeftElbow, X = 100, Y = 150 + i * 10, Score = 0.9f }
         ]) { Width = 480, Height = 640 });
+        Thread.Sleep(40); // frames arrive over time; each record is keyed by its millisecond
     }
     Console.WriteLine($"recorded poses: {recorder.Counts()}");
 }
