@@ -22,14 +22,31 @@ public class RuleTests
     [Theory]
     [InlineData("front", 280, 200, 240)]
     [InlineData("back", 200, 280, 240)]
-    [InlineData("left", 240, 240, 275)]
-    [InlineData("right", 240, 240, 205)]
+    [InlineData("right", 240, 240, 275)]
+    [InlineData("left", 240, 240, 205)]
     public void CameraView_ClassifiesFromNoseAndShoulders(string view, float leftShoulderX, float rightShoulderX, float noseX)
     {
         var human = Poses.Standing().With("left_shoulder", leftShoulderX, 150).With("right_shoulder", rightShoulderX, 150).With("nose", noseX, 100);
         Assert.True(Check(human, new CalcCameraViewRule { Position = view }));
         var other = view == "front" ? "back" : "front";
         Assert.False(Check(human, new CalcCameraViewRule { Position = other }));
+    }
+
+    [Theory]
+    [InlineData("left", 200, "right")]
+    [InlineData("right", 280, "left")]
+    public void CameraView_SideViewNamesTheSeenSide_WholeNeedsOnlyThatSide(string view, float noseX, string hidden)
+    {
+        Human SideOn(string faint)
+        {
+            var human = Poses.Side(("nose", noseX, 100), ("shoulder", 240, 150), ("hip", 240, 300), ("knee", 240, 400), ("ankle", 240, 500));
+            human.Keypoints.Where(k => k.Name.StartsWith(faint)).ToList().ForEach(k => k.Score = 0.2f);
+            return human;
+        }
+        Assert.True(Check(SideOn(hidden), new CalcCameraViewRule { Position = view }));
+        Assert.False(Check(SideOn(hidden), new CalcCameraViewRule { Position = hidden }));
+        Assert.True(Check(SideOn(hidden), new CalcWholeRule()));
+        Assert.False(Check(SideOn(view), new CalcWholeRule()));
     }
 
     [Fact]
@@ -140,6 +157,7 @@ public class RuleTests
         Assert.Throws<IndexOutOfRangeException>(() => new CalcCameraViewRule { Position = "side" }.Validate());
         Assert.Throws<Exception>(() => Check(standing, new CalcLogicAndRule { Rules = [new CalcLieRule()] }));
         Assert.Throws<ArgumentNullException>(() => _calculator.CalculatingOr(standing, []));
+        Assert.Throws<ArgumentOutOfRangeException>(() => PostureCalculate.CreateCalculator(1.5f));
 
         Assert.False(Check(standing, new CalcAngleRule { AngleKey = "neck", SecondKey = "nose", ThirdKey = "left_hip" }));
         Assert.False(Check(Poses.Of(("nose", 10, 10), ("left_hip", 10, 90)), new CalcStandRule()));

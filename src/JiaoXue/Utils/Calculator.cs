@@ -41,7 +41,7 @@ namespace PostureRules
         public RuleCalculator(float threshold = 0.3f)
         {
             LicenseValidator.Validate();
-            if (threshold < 0 && threshold > 1)
+            if (threshold < 0 || threshold > 1)
             {
                 throw new ArgumentOutOfRangeException(Messages.afl(), Messages.afm());
             }

@@ -72,9 +72,9 @@ namespace PostureRules
                     return CameraView.Back;
             }
             else if (midKeypoint.X >= solupFrom)
-                return CameraView.Left;
-            else
                 return CameraView.Right;
+            else
+                return CameraView.Left;
         }
 
         /// <summary>
