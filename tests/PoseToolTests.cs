@@ -42,9 +42,12 @@ public class PoseToolTests
     {
         var tracker = PostureCalculate.CreatePointTracker("nose", 1);
         tracker.TrackRecorded = true;
+        var tracked = new List<(float?, float)>();
+        tracker.OnTracked = (previous, current) => tracked.Add((previous, current));
         var flags = new[] { 0, 50, 100, 50, 0, 50 }.Select(dy => tracker.Tracking(Poses.Standing().Shift(0, dy))).ToArray();
         Assert.Equal(new short[] { 0, 0, 0, 1, 0, 2 }, flags);
         Assert.Equal(3, tracker.Points.Count);
+        Assert.Equal([(tracker.Points[0], tracker.Points[1]), (tracker.Points[1], tracker.Points[2])], tracked);
 
         tracker.Reset();
         Assert.Empty(tracker.Points);
@@ -97,7 +100,6 @@ public class PoseToolTests
         var renderer = PostureCalculate.CreateSimilarityRenderer();
 
         using var stream = renderer.Drawing(standardFile, standing, sampleFile, standing, result);
-        stream.Position = 0;
         using var picture = Image.Load<Rgba32>(stream);
         Assert.Equal(960, picture.Width);
         Assert.Equal(640 + result.Parts.Count * 28 + 12, picture.Height);

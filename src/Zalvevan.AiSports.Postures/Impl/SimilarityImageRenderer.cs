@@ -180,6 +180,7 @@ namespace PostureRules
 
             var mem = new MemoryStream();
             image.SaveAsPng(mem);
+            mem.Position = 0;
             return mem;
         }
     }

@@ -221,13 +221,14 @@ namespace PostureRules
             {
                 _points.Add(p2);
             }
+            var previous = _lastPoint;
             _lastPoint = p2;
             _lasttrackeds.Enqueue(s);
             if (_lasttrackeds.Count > 5)
             {
                 _ = _lasttrackeds.Dequeue();
             }
-            OnTracked?.Invoke(_lastPoint.Value, p2);
+            OnTracked?.Invoke(previous, p2);
             return flag;
         }
 
