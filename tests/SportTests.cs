@@ -90,8 +90,12 @@ public class SportTests
     public void PullUp_CountsTopStartThenEnd()
     {
         var sport = Started("pull-up");
-        Feed(sport, Poses.Standing(), sport.Samples["TopStart"], sport.Samples["End"]);
-        Assert.Equal(1, sport.Counts);
+        var (top, end) = (sport.Samples["TopStart"], sport.Samples["End"]);
+        Feed(sport, Poses.Standing(), top, end, end, end, top, end);
+        Assert.Equal(2, sport.Counts);
+
+        var rightHandUnderNose = Poses.Standing().With("left_wrist", 295, 90);
+        Assert.True(PostureCalculate.CreateCalculator().Calculating(rightHandUnderNose, sport.Rules["TopStart"]));
     }
 
     [Fact]
@@ -150,6 +154,10 @@ public class SportTests
         });
         Assert.Equal([1, 1, 1, 1, 1, 2], counts);
         Assert.Throws<NotImplementedException>(() => sport.Pushing(Poses.Standing()));
+
+        var onPerson = Started("slap-basketball");
+        onPerson.Pushing(Poses.Of(("left_wrist", 280, 300), ("right_wrist", 100, 500)), [Box("person", 250, 300, 60, 60), Box("basketball", 400, 560, 60, 60)]);
+        Assert.Equal(0, onPerson.Counts);
     }
 
     [Fact]
@@ -171,8 +179,8 @@ public class SportTests
         Thread.Sleep(150);
         Assert.Equal(1, Feed(sport, Poses.Of(("left_ankle", 300, 450), ("right_ankle", 320, 450))));
         Assert.False(sport.IsCounting);
-        Assert.InRange(sport.Times, 150, 2000);
-        Assert.Equal($"0 秒 {sport.Times / 10} 毫秒", sport.GetFormatTimes());
+        Assert.InRange(sport.Times, 150, 999);
+        Assert.Equal($"0 秒 {sport.Times} 毫秒", sport.GetFormatTimes());
         Assert.Throws<NotImplementedException>(() => sport.Pushing(Poses.Standing(), []));
     }
 

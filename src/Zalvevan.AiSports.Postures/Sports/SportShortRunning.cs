@@ -101,7 +101,7 @@ public class SportShortRunning : SportBase
     public override string GetFormatTimes()
     {
         var second = Times / 1000;
-        var millisecond = Times % 1000 / 10;
+        var millisecond = Times % 1000;
         return $"{second} 秒 {millisecond} 毫秒";
     }
 

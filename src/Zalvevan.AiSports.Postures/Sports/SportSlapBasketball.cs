@@ -91,7 +91,7 @@ public class SportSlapBasketball : SportBase
             var pointRight = human.Keypoints.FirstOrDefault(keypoint => keypoint.Name == Constants.StrKeyRightWrist)!;
             _falling.Track(things.First().Y);
 
-            if (IsFalling(pointLeft, thingBoxes) || IsFalling(pointRight, thingBoxes))
+            if (IsFalling(pointLeft, things) || IsFalling(pointRight, things))
             {
                 _statePrev = 2;
                 CountTimes();

@@ -31,6 +31,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             _calculator = new RuleCalculator(0.3F);
             _poseComparer = new PoseComparer();
 
+            InitializingRules();
             InitializingSamples();
         }
 
@@ -54,6 +55,7 @@ namespace Zalvevan.AiSports.Postures.Sports
                     {
                         Name = "RightHandTopping",
                         Position = PosePositions.Above,
+                        PositionKey = Keypoint.Nose,
                         ReferenceKey = Keypoint.RightWrist,
                     },
                 },
@@ -130,11 +132,13 @@ namespace Zalvevan.AiSports.Postures.Sports
             {
                 var similarity = _poseComparer.Comparing(Samples["TopStart"], human);
                 if (similarity.Score >= _similarThreshold &&
+                    similarity.Score > _poseComparer.Comparing(Samples["End"], human).Score &&
                     similarity.IsPartSimilar(Keypoint.LeftShoulder, 0.9F) &&
                     similarity.IsPartSimilar(Keypoint.RightShoulder, 0.9F))
                 {
                     DebugTracker.Output("Pull-down start", "Staring");
                     _status = 1;
+                    return;
                 }
             }
 
