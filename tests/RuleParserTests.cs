@@ -31,6 +31,7 @@ public class RuleParserTests
     [InlineData("whole", typeof(CalcWholeRule))]
     [InlineData("horizontal", typeof(CalcHorizontalRule))]
     [InlineData("collide", typeof(CalcCollideRule))]
+    [InlineData("position", typeof(CalcPositionRule))]
     public void Parses_ReadsEveryListedType(string type, Type expected)
     {
         var rules = CalcRuleParser.Parses($$"""[ { "type": "{{type}}", "Name": "n" } ]""");
@@ -40,7 +41,7 @@ public class RuleParserTests
     [Fact]
     public void Parse_UnknownOrMissingType_Throws()
     {
-        Assert.Throws<NotSupportedException>(() => CalcRuleParser.Parse("""{ "type": "position", "Name": "n" }"""));
+        Assert.Throws<NotSupportedException>(() => CalcRuleParser.Parse("""{ "type": "circle", "Name": "n" }"""));
         var error = Assert.ThrowsAny<Exception>(() => CalcRuleParser.Parse("""{ "Name": "n" }"""));
         Assert.IsType<Exception>(error);
     }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Zalvevan.AiSports.Postures.Things;
+using PostureRules;
 
 namespace Zalvevan.AiSports.Postures;
 
@@ -67,6 +68,9 @@ public sealed class CalcRuleParser
 
             case var t when t == Messages.ul():
                 return json.ToObject<CalcCollideRule>();
+
+            case var t when t == RuleCalculator.RuleKeys.Position:
+                return json.ToObject<CalcPositionRule>();
         }
 
         throw new NotSupportedException("不支持 " + typeName + "类型规则解析");
