@@ -30,6 +30,8 @@ public class RuleTests
         Assert.True(Check(human, new CalcCameraViewRule { Position = view }));
         var other = view == "front" ? "back" : "front";
         Assert.False(Check(human, new CalcCameraViewRule { Position = other }));
+        human.Keypoints.First(k => k.Name == "right_shoulder").Score = 0.1f;
+        Assert.False(Check(human, new CalcCameraViewRule { Position = view }));
     }
 
     [Theory]
@@ -40,7 +42,7 @@ public class RuleTests
         Human SideOn(string faint)
         {
             var human = Poses.Side(("nose", noseX, 100), ("shoulder", 240, 150), ("hip", 240, 300), ("knee", 240, 400), ("ankle", 240, 500));
-            human.Keypoints.Where(k => k.Name.StartsWith(faint)).ToList().ForEach(k => k.Score = 0.2f);
+            human.Keypoints.Where(k => k.Name.StartsWith(faint) && k.Name != faint + "_shoulder").ToList().ForEach(k => k.Score = 0.2f);
             return human;
         }
         Assert.True(Check(SideOn(hidden), new CalcCameraViewRule { Position = view }));

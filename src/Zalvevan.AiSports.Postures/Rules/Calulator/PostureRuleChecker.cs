@@ -46,7 +46,7 @@ namespace PostureRules
                 throw new ArgumentNullException(nameof(keyName));
 
             var key = keypoints.FirstOrDefault(x => x.Name.Equals(keyName, StringComparison.OrdinalIgnoreCase));
-            if (key != null)
+            if (key != null && (!checkCritical || key.Score >= GetThreshold()))
                 return key;
 
             DebugTracker.Output(this.RuleName, "无法在身体姿态中找到关键点【{0}】.", keyName);
