@@ -158,6 +158,11 @@ public class SportTests
         var onPerson = Started("slap-basketball");
         onPerson.Pushing(Poses.Of(("left_wrist", 280, 300), ("right_wrist", 100, 500)), [Box("person", 250, 300, 60, 60), Box("basketball", 400, 560, 60, 60)]);
         Assert.Equal(0, onPerson.Counts);
+
+        var lifted = Started("slap-basketball");
+        foreach (var y in new[] { 300, 200, 300 })
+            lifted.Pushing(Poses.Of(("left_wrist", 280, 300), ("right_wrist", 100, 500)), [Box("basketball", 250, y, 60, 60)]);
+        Assert.Equal(1, lifted.Counts);
     }
 
     [Fact]

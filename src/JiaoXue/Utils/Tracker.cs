@@ -88,7 +88,7 @@ namespace PostureRules
             }
 
             // 走势变化转换
-            ChangeTrend event0Trend = _prevTrend.Value == ChangeTrend.Rising ? ChangeTrend.RisingToFalling : ChangeTrend.FailingToRising;
+            ChangeTrend event0Trend = trend == ChangeTrend.Falling ? ChangeTrend.RisingToFalling : ChangeTrend.FailingToRising;
 
             TrackResult cross = new(_prevValue.Value, _prevTrend.Value, event0Trend, true);
             _prevValue = value;
