@@ -108,6 +108,8 @@ public class SportTests
         Assert.Equal(2, sport.Counts);
         sport.Reset();
         Assert.Equal(0, sport.Counts);
+        sport.Stop();
+        Assert.False(sport.IsCounting);
     }
 
     [Fact]

@@ -429,7 +429,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             Times = 0;
             StartTime = null;
             FinishedTime = null;
-            if (IsCounting && TickMode != TickMode.Count)
+            if (IsCounting && TickMode == TickMode.Count)
             {
                 StartTime = Saber.Timestamp();
                 FinishedTime = Saber.Timestamp();
