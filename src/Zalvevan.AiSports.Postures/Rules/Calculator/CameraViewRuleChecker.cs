@@ -51,27 +51,27 @@ namespace PostureRules
         internal string? ClassifyCameraView(Human human)
         {
             // 坐标系统转换
-            var transBuilder = new HumanRotator();
-            var tramHuman = transBuilder.RotateToUpright(human);
+            var rotator = new HumanRotator();
+            var uprightHuman = rotator.RotateToUpright(human);
 
             // 定位三个部位 两个肩膀 一个鼻子
-            var leftKeypoint = this.FindKeypoint(tramHuman, KeypointName.LEFT_SHOULDER, true);
-            var firstKeypoint = this.FindKeypoint(tramHuman, KeypointName.RIGHT_SHOULDER, true);
-            var midKeypoint = this.FindKeypoint(tramHuman, KeypointName.NOSE, true);
-            if (leftKeypoint == null || firstKeypoint == null || midKeypoint == null)
+            var leftKeypoint = this.FindKeypoint(uprightHuman, KeypointName.LEFT_SHOULDER, true);
+            var rightKeypoint = this.FindKeypoint(uprightHuman, KeypointName.RIGHT_SHOULDER, true);
+            var noseKeypoint = this.FindKeypoint(uprightHuman, KeypointName.NOSE, true);
+            if (leftKeypoint == null || rightKeypoint == null || noseKeypoint == null)
                 return null;
 
             // 判断朝向
-            var solupTo = Math.Min(leftKeypoint.X, firstKeypoint.X);
-            var solupFrom = Math.Max(leftKeypoint.X, firstKeypoint.X);
-            if (midKeypoint.X >= solupTo && midKeypoint.X <= solupFrom)
+            var shoulderMinX = Math.Min(leftKeypoint.X, rightKeypoint.X);
+            var shoulderMaxX = Math.Max(leftKeypoint.X, rightKeypoint.X);
+            if (noseKeypoint.X >= shoulderMinX && noseKeypoint.X <= shoulderMaxX)
             {
-                if (leftKeypoint.X > firstKeypoint.X)
+                if (leftKeypoint.X > rightKeypoint.X)
                     return CameraView.Front;
                 else
                     return CameraView.Back;
             }
-            else if (midKeypoint.X >= solupFrom)
+            else if (noseKeypoint.X >= shoulderMaxX)
                 return CameraView.Right;
             else
                 return CameraView.Left;
@@ -91,15 +91,15 @@ namespace PostureRules
             if (this.CameraViewRule == null)
                 throw new NullReferenceException("当前的过滤器规则为空。");
 
-            var angleRule = this.CameraViewRule;
+            var viewRule = this.CameraViewRule;
 
             // 判断朝向
             var cameraView = this.ClassifyCameraView(human);
-            var onCheck = angleRule.Position == cameraView;
-            if (onCheck != true)
-                DebugTracker.Output("判断失败" + angleRule.Name, "", angleRule.Position, cameraView);
+            var matched = viewRule.Position == cameraView;
+            if (matched != true)
+                DebugTracker.Output("判断失败" + viewRule.Name, "", viewRule.Position, cameraView);
 
-            return onCheck;
+            return matched;
         }
         #endregion
     }

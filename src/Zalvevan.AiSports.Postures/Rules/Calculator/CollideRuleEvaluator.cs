@@ -10,34 +10,34 @@ namespace PostureRules;
 /// </summary>
 internal class CollideRuleEvaluator : PostureRuleChecker
 {
-    private CalcCollideRule Instance;
+    private CalcCollideRule rule;
 
     private readonly string Id = "bef3a2aaa41a4d3099177c2ab4bf7e1d";
 
     /// <summary>
     /// 碰撞计算
     /// </summary>
-    /// <param name="that"></param>
-    /// <param name="thatOffset"></param>
-    public CollideRuleEvaluator(CalcBaseRule that, float thatOffset) : base(thatOffset)
+    /// <param name="rule"></param>
+    /// <param name="threshold"></param>
+    public CollideRuleEvaluator(CalcBaseRule rule, float threshold) : base(threshold)
     {
-        if (that == null)
+        if (rule == null)
             throw new ArgumentNullException("CalcBaseRule");
-        if (!(that is CalcCollideRule))
-            throw new ArgumentException($"{that.Name}不是碰撞规则");
+        if (!(rule is CalcCollideRule))
+            throw new ArgumentException($"{rule.Name}不是碰撞规则");
 
-        CollideRule = that as CalcCollideRule;
+        CollideRule = rule as CalcCollideRule;
     }
 
     /// <summary>
     /// 碰撞计算
     /// </summary>
-    /// <param name="that"></param>
-    /// <param name="thatOffset"></param>
+    /// <param name="rule"></param>
+    /// <param name="threshold"></param>
     /// <exception cref="ArgumentNullException"></exception>
-    public CollideRuleEvaluator(CalcCollideRule that, float thatOffset = 0.3f) : base(thatOffset)
+    public CollideRuleEvaluator(CalcCollideRule rule, float threshold = 0.3f) : base(threshold)
     {
-        CollideRule = that ?? throw new ArgumentNullException("CalcBaseRule");
+        CollideRule = rule ?? throw new ArgumentNullException("CalcBaseRule");
     }
 
 
@@ -45,21 +45,21 @@ internal class CollideRuleEvaluator : PostureRuleChecker
 
     public CalcCollideRule CollideRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     /// <summary>
     /// 获取人体平均宽度
     /// </summary>
-    /// <param name="any"></param>
+    /// <param name="human"></param>
     /// <returns></returns>
-    private float ShoulderByAvg(Human any)
+    private float ShoulderByAvg(Human human)
     {
-        if (any == null)
+        if (human == null)
             return -1;
-        var left = FindKeypoint(any.Keypoints, KeypointNames.LeftShoulder, false);
-        var right = FindKeypoint(any.Keypoints, KeypointNames.RightShoulder, false);
+        var left = FindKeypoint(human.Keypoints, KeypointNames.LeftShoulder, false);
+        var right = FindKeypoint(human.Keypoints, KeypointNames.RightShoulder, false);
         if (left == null || right == null)
             return -1;
         return Math.Abs(right.X - left.X) / 2;
@@ -68,64 +68,64 @@ internal class CollideRuleEvaluator : PostureRuleChecker
     /// <summary>
     /// 判断是否碰撞
     /// </summary>
-    /// <param name="my"></param>
-    /// <param name="single"></param>
+    /// <param name="human"></param>
+    /// <param name="keyName"></param>
     /// <param name="x"></param>
     /// <param name="y"></param>
     /// <returns></returns>
-    private bool Contains(Human my, string single, float x, float y)
+    private bool Contains(Human human, string keyName, float x, float y)
     {
-        var i = CollideRule.Scope ?? ShoulderByAvg(my);
-        var part = FindKeypoint(my.Keypoints, single, false);
+        var scope = CollideRule.Scope ?? ShoulderByAvg(human);
+        var part = FindKeypoint(human.Keypoints, keyName, false);
         if (part == null)
             return false;
 
         var px = part.X;
-        // [x - i, x + i)
-        if (px < x - i || px >= x + i)
+        // [x - scope, x + scope)
+        if (px < x - scope || px >= x + scope)
             return false;
 
         var py = part.Y;
-        // [y - i, y + i)
-        if (py < y - i || py >= y + i)
+        // [y - scope, y + scope)
+        if (py < y - scope || py >= y + scope)
             return false;
 
         return true;
     }
 
-    public override bool Evaluate(Human verdadero)
+    public override bool Evaluate(Human human)
     {
-        if (verdadero == null)
+        if (human == null)
             throw new ArgumentNullException("human");
 
-        var foreign = CollideRule;
-        if (foreign == null)
+        var rule = CollideRule;
+        if (rule == null)
             throw new NullReferenceException();
 
-        if (!foreign.Validate())
+        if (!rule.Validate())
             return false;
 
-        float tempX = foreign.CollideX ?? -1;
-        float tempY = foreign.CollideY ?? -1;
+        float centerX = rule.CollideX ?? -1;
+        float centerY = rule.CollideY ?? -1;
 
-        if (foreign.CollideX == null || foreign.CollideY == null)
+        if (rule.CollideX == null || rule.CollideY == null)
         {
-            var base0 = FindKeypoint(verdadero, foreign.Points[0], false);
-            if (base0 == null)
+            var basePoint = FindKeypoint(human, rule.Points[0], false);
+            if (basePoint == null)
             {
-                DebugTracker.Output($"碰撞计算-{foreign.Name}", "没有基础轴", foreign.Points[0]);
+                DebugTracker.Output($"碰撞计算-{rule.Name}", "没有基础轴", rule.Points[0]);
                 return false;
             }
 
-            tempX = base0.X;
-            tempY = base0.Y;
+            centerX = basePoint.X;
+            centerY = basePoint.Y;
         }
 
-        foreach (var item in foreign.Points)
+        foreach (var item in rule.Points)
         {
-            if (!Contains(verdadero, item, tempX, tempY))
+            if (!Contains(human, item, centerX, centerY))
             {
-                DebugTracker.Output($"碰撞计算-{foreign.Name}", "碰撞失败", item);
+                DebugTracker.Output($"碰撞计算-{rule.Name}", "碰撞失败", item);
                 return false;
             }
         }

@@ -13,7 +13,7 @@ namespace PostureRules;
 /// </summary>
 internal class HorizontalRuleEvaluator : PostureRuleChecker
 {
-    private CalcHorizontalRule Instance;
+    private CalcHorizontalRule rule;
 
     private readonly string Id = "9562d489414e4142bf85e2cf02b69b0f";
 
@@ -49,8 +49,8 @@ internal class HorizontalRuleEvaluator : PostureRuleChecker
 
     public CalcHorizontalRule HorizontalRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     private bool IsHorizontal(Human human)
@@ -124,9 +124,7 @@ internal class HorizontalRuleEvaluator : PostureRuleChecker
         if (!rule.Validate())
             return false;
 
-        var result = false;
-
-        result = IsHorizontal(human);
+        var result = IsHorizontal(human);
 
         if (human.Keypoints.Any(k => k.Name.StartsWith(ComputeZero)))
         {

@@ -10,7 +10,7 @@ namespace PostureRules;
 /// </summary>
 internal class LieRuleEvaluator : PostureRuleChecker
 {
-    private CalcLieRule Instance;
+    private CalcLieRule rule;
 
     private readonly string Id = "LIE_RULE_ID";
 
@@ -46,8 +46,8 @@ internal class LieRuleEvaluator : PostureRuleChecker
 
     public CalcLieRule LieRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     /// <summary>
@@ -130,9 +130,7 @@ internal class LieRuleEvaluator : PostureRuleChecker
         if (!rule.Validate())
             return false;
 
-        var lying = true;
-
-        lying = CheckLying(human) || CheckSideLying(human);
+        var lying = CheckLying(human) || CheckSideLying(human);
 
         if (!lying)
             DebugTracker.Output($"似顔绘-{rule.Name}", "没有躺下");

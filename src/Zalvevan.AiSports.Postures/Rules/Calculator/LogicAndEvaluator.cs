@@ -10,7 +10,7 @@ namespace PostureRules;
 /// </summary>
 internal class LogicAndEvaluator : PostureRuleChecker
 {
-    private CalcLogicAndRule Instance;
+    private CalcLogicAndRule rule;
 
     private readonly string Id = "02d02dadeae1461cb0717b48b37af290";
 
@@ -46,8 +46,8 @@ internal class LogicAndEvaluator : PostureRuleChecker
 
     public CalcLogicAndRule LogicAndRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     /// <summary>
@@ -57,12 +57,10 @@ internal class LogicAndEvaluator : PostureRuleChecker
     /// <returns></returns>
     private bool EvaluateRules(Human human)
     {
-        var category = LogicAndRule;
-
-        foreach (var item in category.Rules)
+        foreach (var item in LogicAndRule.Rules)
         {
-            var mode = CreateRule(item, GetThreshold());
-            if (!mode.Evaluate(human))
+            var checker = CreateRule(item, GetThreshold());
+            if (!checker.Evaluate(human))
             {
                 DebugTracker.Output($"与的逻辑规则", $"{item.Name}验证不通过，认为与的逻辑规则验证不通过");
                 return false;
@@ -83,11 +81,11 @@ internal class LogicAndEvaluator : PostureRuleChecker
         if (human == null)
             throw new ArgumentNullException("human");
 
-        var cat = LogicAndRule;
-        if (cat == null)
+        var rule = LogicAndRule;
+        if (rule == null)
             throw new NullReferenceException();
 
-        if (!cat.Validate())
+        if (!rule.Validate())
             return false;
 
         return EvaluateRules(human);

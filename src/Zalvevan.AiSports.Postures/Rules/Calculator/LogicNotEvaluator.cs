@@ -9,7 +9,7 @@ namespace PostureRules;
 /// </summary>
 internal class LogicNotEvaluator : PostureRuleChecker
 {
-    private CalcLogicNotRule Instance;
+    private CalcLogicNotRule rule;
 
     private readonly string Id = "ebab8709b9c74ce9bd75f77ef2472dd4";
 
@@ -45,8 +45,8 @@ internal class LogicNotEvaluator : PostureRuleChecker
 
     public CalcLogicNotRule LogicNotRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     /// <summary>
@@ -56,9 +56,7 @@ internal class LogicNotEvaluator : PostureRuleChecker
     /// <returns></returns>
     private bool EvaluateRule(Human human)
     {
-        var category = LogicNotRule;
-
-        return !CreateRule(category.Rule, GetThreshold()).Evaluate(human);
+        return !CreateRule(LogicNotRule.Rule, GetThreshold()).Evaluate(human);
     }
 
     /// <summary>
@@ -73,11 +71,11 @@ internal class LogicNotEvaluator : PostureRuleChecker
         if (human == null)
             throw new ArgumentNullException("human");
 
-        var cat = LogicNotRule;
-        if (cat == null)
+        var rule = LogicNotRule;
+        if (rule == null)
             throw new NullReferenceException();
 
-        if (!cat.Validate())
+        if (!rule.Validate())
             return false;
 
         return EvaluateRule(human);

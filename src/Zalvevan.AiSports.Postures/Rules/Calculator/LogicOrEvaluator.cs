@@ -9,7 +9,7 @@ namespace PostureRules;
 /// </summary>
 internal class LogicOrEvaluator : PostureRuleChecker
 {
-    private CalcLogicOrRule Instance;
+    private CalcLogicOrRule rule;
 
     private readonly string Id = "caa00d815dcf472ebf3aeb8234de2120";
 
@@ -45,8 +45,8 @@ internal class LogicOrEvaluator : PostureRuleChecker
 
     public CalcLogicOrRule LogicOrRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
     /// <summary>
@@ -56,12 +56,10 @@ internal class LogicOrEvaluator : PostureRuleChecker
     /// <returns></returns>
     private bool EvaluateRules(Human human)
     {
-        var category = LogicOrRule;
-
-        foreach (var item in category.Rules)
+        foreach (var item in LogicOrRule.Rules)
         {
-            var mode = CreateRule(item, GetThreshold());
-            if (mode.Evaluate(human))
+            var checker = CreateRule(item, GetThreshold());
+            if (checker.Evaluate(human))
                 return true;
         }
 
@@ -80,11 +78,11 @@ internal class LogicOrEvaluator : PostureRuleChecker
         if (human == null)
             throw new ArgumentNullException("human");
 
-        var cat = LogicOrRule;
-        if (cat == null)
+        var rule = LogicOrRule;
+        if (rule == null)
             throw new NullReferenceException();
 
-        if (!cat.Validate())
+        if (!rule.Validate())
             return false;
 
         return EvaluateRules(human);

@@ -11,34 +11,34 @@ namespace PostureRules;
 /// </summary>
 internal class PositionRuleEvaluator : PostureRuleChecker
 {
-    private CalcPositionRule Instance;
+    private CalcPositionRule rule;
 
     private readonly string Id = "70426f4d8dcc4208acb83d49473e8f24";
 
     /// <summary>
     /// 位置
     /// </summary>
-    /// <param name="that"></param>
-    /// <param name="thatOffset"></param>
-    public PositionRuleEvaluator(CalcBaseRule that, float thatOffset) : base(thatOffset)
+    /// <param name="rule"></param>
+    /// <param name="threshold"></param>
+    public PositionRuleEvaluator(CalcBaseRule rule, float threshold) : base(threshold)
     {
-        if (that == null)
+        if (rule == null)
             throw new ArgumentNullException("CalcBaseRule");
-        if (!(that is CalcPositionRule))
-            throw new ArgumentException($"{that.Name}不是位置规则");
+        if (!(rule is CalcPositionRule))
+            throw new ArgumentException($"{rule.Name}不是位置规则");
 
-        PositionRule = that as CalcPositionRule;
+        PositionRule = rule as CalcPositionRule;
     }
 
     /// <summary>
     /// 位置
     /// </summary>
-    /// <param name="that"></param>
-    /// <param name="thatOffset"></param>
+    /// <param name="rule"></param>
+    /// <param name="threshold"></param>
     /// <exception cref="ArgumentNullException"></exception>
-    public PositionRuleEvaluator(CalcPositionRule that, float thatOffset = 0.3f) : base(thatOffset)
+    public PositionRuleEvaluator(CalcPositionRule rule, float threshold = 0.3f) : base(threshold)
     {
-        PositionRule = that ?? throw new ArgumentNullException("CalcBaseRule");
+        PositionRule = rule ?? throw new ArgumentNullException("CalcBaseRule");
     }
 
 
@@ -46,19 +46,17 @@ internal class PositionRuleEvaluator : PostureRuleChecker
 
     public CalcPositionRule PositionRule
     {
-        get => Instance;
-        set => Instance = value;
+        get => rule;
+        set => rule = value;
     }
 
-    private float ShoulderByAvg(System.Collections.Generic.IEnumerable<Keypoint> collection)
+    private float ShoulderByAvg(System.Collections.Generic.IEnumerable<Keypoint> keypoints)
     {
-        if (collection == null || !collection.Any())
+        if (keypoints == null || !keypoints.Any())
             throw new ArgumentNullException("ShoulderByAvg");
 
-        var posRule = PositionRule;
-
-        var left = FindKeypoint(collection, KeypointNames.LeftShoulder, posRule.Relaxed);
-        var right = FindKeypoint(collection, KeypointNames.RightShoulder, posRule.Relaxed);
+        var left = FindKeypoint(keypoints, KeypointNames.LeftShoulder, PositionRule.Relaxed);
+        var right = FindKeypoint(keypoints, KeypointNames.RightShoulder, PositionRule.Relaxed);
         if (left == null || right == null)
             return -1;
         return Math.Abs(right.X - left.X);
@@ -67,32 +65,32 @@ internal class PositionRuleEvaluator : PostureRuleChecker
     /// <summary>
     /// 计算位置
     /// </summary>
-    /// <param name="verdadero"></param>
+    /// <param name="human"></param>
     /// <returns></returns>
-    public override bool Evaluate(Human verdadero)
+    public override bool Evaluate(Human human)
     {
-        if (verdadero == null)
+        if (human == null)
             throw new ArgumentNullException("human");
 
-        var foreign = PositionRule;
+        var rule = PositionRule;
 
-        if (foreign == null)
+        if (rule == null)
             throw new NullReferenceException();
 
-        if (!foreign.Validate())
+        if (!rule.Validate())
             return false;
 
 
-        var reference = FindKeypoint(verdadero.Keypoints, foreign.ReferenceKey, foreign.Relaxed);
-        var position = FindKeypoint(verdadero.Keypoints, foreign.PositionKey, foreign.Relaxed);
+        var reference = FindKeypoint(human.Keypoints, rule.ReferenceKey, rule.Relaxed);
+        var position = FindKeypoint(human.Keypoints, rule.PositionKey, rule.Relaxed);
 
         if (reference == null || position == null)
             return false;
 
-        var scope = foreign.Scope ?? ShoulderByAvg(verdadero.Keypoints);
+        var scope = rule.Scope ?? ShoulderByAvg(human.Keypoints);
 
         var result = false;
-        switch (foreign.Position)
+        switch (rule.Position)
         {
             case PosePositions.Above:
                 result = position.Y < reference.Y && Math.Abs(reference.Y - position.Y) >= scope;
@@ -107,11 +105,11 @@ internal class PositionRuleEvaluator : PostureRuleChecker
                 result = position.X > reference.X && Math.Abs(reference.X - position.X) >= scope;
                 break;
             default:
-                throw new Exception($"位置{foreign.Position}不存在，仅支持Ⓛ @🈷砋 🈷庶 ⓡⓘⓖⓗⓣ");
+                throw new Exception($"位置{rule.Position}不存在，仅支持Ⓛ @🈷砋 🈷庶 ⓡⓘⓖⓗⓣ");
         }
         if (!result)
         {
-            DebugTracker.Output($"位置计算-{foreign.Name}", "位置验证失败", foreign.Position);
+            DebugTracker.Output($"位置计算-{rule.Name}", "位置验证失败", rule.Position);
         }
         return result;
     }

@@ -10,7 +10,7 @@ namespace PostureRules
         private CalcStandRule rule;
         private readonly String Identifier = "stand";
 
-        public StandRuleChecker(CalcBaseRule baseRule, float verbosity) : base(verbosity)
+        public StandRuleChecker(CalcBaseRule baseRule, float threshold) : base(threshold)
         {
             if (baseRule is null)
             {
@@ -23,7 +23,7 @@ namespace PostureRules
             StandRule = baseRule as CalcStandRule;
         }
 
-        public StandRuleChecker(CalcStandRule rule, float verbosity = 0.3f) : base(verbosity)
+        public StandRuleChecker(CalcStandRule rule, float threshold = 0.3f) : base(threshold)
         {
             StandRule = rule ?? throw new ArgumentNullException(ParameterName);
         }
@@ -33,23 +33,22 @@ namespace PostureRules
 
         private Boolean PoseByLeftFoot(Human human)
         {
-            var ruleVert = StandRule;
-            var ruleFristVert = new CalcVerticalRule
+            var verticalRule = new CalcVerticalRule
             {
                 CenterKey = Keypoint.ANKLE_LEFT,
                 UpperKey = Keypoint.KNEE_LEFT,
                 LowerKey = Keypoint.HEEL_FOOT_LEFT,
-                Offset = ruleVert.Offset
+                Offset = StandRule.Offset
             };
-            var processor = new VerticalRuleChecker(ruleFristVert, GetThreshold());
-            if (!processor.Evaluate(human))
+            var checker = new VerticalRuleChecker(verticalRule, GetThreshold());
+            if (!checker.Evaluate(human))
             {
                 return false;
             }
-            ruleFristVert.CenterKey = Keypoint.HEEL_FOOT_LEFT;
-            ruleFristVert.UpperKey = Keypoint.ANKLE_LEFT;
-            ruleFristVert.LowerKey = Keypoint.TIPTOE_LEFT;
-            if (!processor.Evaluate(human))
+            verticalRule.CenterKey = Keypoint.HEEL_FOOT_LEFT;
+            verticalRule.UpperKey = Keypoint.ANKLE_LEFT;
+            verticalRule.LowerKey = Keypoint.TIPTOE_LEFT;
+            if (!checker.Evaluate(human))
             {
                 return false;
             }
@@ -58,23 +57,22 @@ namespace PostureRules
 
         private Boolean PoseByRightFoot(Human human)
         {
-            var ruleVert = StandRule;
-            var ruleFristVert = new CalcVerticalRule
+            var verticalRule = new CalcVerticalRule
             {
                 CenterKey = Keypoint.ANKLE_RIGHT,
                 UpperKey = Keypoint.KNEE_RIGHT,
                 LowerKey = Keypoint.HEEL_FOOT_RIGHT,
-                Offset = ruleVert.Offset
+                Offset = StandRule.Offset
             };
-            var processor = new VerticalRuleChecker(ruleFristVert, GetThreshold());
-            if (!processor.Evaluate(human))
+            var checker = new VerticalRuleChecker(verticalRule, GetThreshold());
+            if (!checker.Evaluate(human))
             {
                 return false;
             }
-            ruleFristVert.CenterKey = Keypoint.HEEL_FOOT_RIGHT;
-            ruleFristVert.UpperKey = Keypoint.ANKLE_RIGHT;
-            ruleFristVert.LowerKey = Keypoint.TIPTOE_RIGHT;
-            if (!processor.Evaluate(human))
+            verticalRule.CenterKey = Keypoint.HEEL_FOOT_RIGHT;
+            verticalRule.UpperKey = Keypoint.ANKLE_RIGHT;
+            verticalRule.LowerKey = Keypoint.TIPTOE_RIGHT;
+            if (!checker.Evaluate(human))
             {
                 return false;
             }

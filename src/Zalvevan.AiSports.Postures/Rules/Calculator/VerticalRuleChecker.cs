@@ -13,7 +13,7 @@ namespace PostureRules
         private CalcVerticalRule rule;
         private readonly String Identifier = "vertical";
 
-        public VerticalRuleChecker(CalcBaseRule baseRule, float verbosity) : base(verbosity)
+        public VerticalRuleChecker(CalcBaseRule baseRule, float threshold) : base(threshold)
         {
             if (baseRule is null)
             {
@@ -26,7 +26,7 @@ namespace PostureRules
             VerticalRule = baseRule as CalcVerticalRule;
         }
 
-        public VerticalRuleChecker(CalcVerticalRule rule, float verbosity = 0.3f) : base(verbosity)
+        public VerticalRuleChecker(CalcVerticalRule rule, float threshold = 0.3f) : base(threshold)
         {
             VerticalRule = rule ?? throw new ArgumentNullException(ParameterName);
         }
@@ -71,8 +71,8 @@ namespace PostureRules
                 ThirdKey = ruleVert.LowerKey,
                 Offset = ruleVert.Offset
             };
-            var calc_angle = new AngleRuleChecker(ruleAngle, GetThreshold());
-            if (!calc_angle.Evaluate(human))
+            var angleChecker = new AngleRuleChecker(ruleAngle, GetThreshold());
+            if (!angleChecker.Evaluate(human))
             {
                 return false;
             }
@@ -107,16 +107,16 @@ namespace PostureRules
             {
                 return false;
             }
-            var by_angle = PoseByAngle(human);
+            var byAngle = PoseByAngle(human);
             if (human.Keypoints.Any(k => k.Name.StartsWith(ComputeZero)))
             {
                 human.Keypoints.RemoveAt(human.Keypoints.Count - 1);
             }
-            if (!by_angle)
+            if (!byAngle)
             {
                 DebugTracker.Output(GreaterThanError + rule.Name, ErrorDetailVertical, rule.UpperKey, rule.CenterKey, rule.LowerKey);
             }
-            return by_angle;
+            return byAngle;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace PostureRules
         private CalcWholeRule rule;
         private readonly String Identifier = "whole";
 
-        public WholeRuleChecker(CalcBaseRule baseRule, float verbosity) : base(verbosity)
+        public WholeRuleChecker(CalcBaseRule baseRule, float threshold) : base(threshold)
         {
             if (baseRule is null)
             {
@@ -24,7 +24,7 @@ namespace PostureRules
             WholeRule = baseRule as CalcWholeRule;
         }
 
-        public WholeRuleChecker(CalcWholeRule rule, float verbosity = 0.3f) : base(verbosity)
+        public WholeRuleChecker(CalcWholeRule rule, float threshold = 0.3f) : base(threshold)
         {
             WholeRule = rule ?? throw new ArgumentNullException(ParameterName);
         }
@@ -34,8 +34,8 @@ namespace PostureRules
 
         private Boolean PoseByCameraView(Human human)
         {
-            var processor = new CameraViewRuleChecker(new CalcCameraViewRule { Position = CameraView.Front }, GetThreshold());
-            var position = processor.ClassifyCameraView(human);
+            var checker = new CameraViewRuleChecker(new CalcCameraViewRule { Position = CameraView.Front }, GetThreshold());
+            var position = checker.ClassifyCameraView(human);
             if (position == CameraView.Left)
             {
                 return human.Keypoints.All(k => !k.Name.StartsWith(Keypoint.LEFT) || k.Score >= GetThreshold());
