@@ -12,8 +12,8 @@ namespace PostureRules
     {
         #region Private Fields
         private float? _lastPoint;
-        private readonly Queue<float> _lasttrackeds = [];
-        private readonly Queue<float> _trackeds = [];
+        private readonly Queue<float> _referenceLengths = [];
+        private readonly Queue<float> _window = [];
         private List<float> _points = [];
         private bool _trackrecorded;
         private string _pointkey;
@@ -86,38 +86,38 @@ namespace PostureRules
         /// <summary>
         /// 获取人体的参考长度
         /// </summary>
-        private float GetHumanCenter(Human human)
+        private float GetReferenceLength(Human human)
         {
-            var keykoints = human?.Keypoints;
-            if (keykoints == null || !keykoints.Any())
+            var keypoints = human?.Keypoints;
+            if (keypoints == null || !keypoints.Any())
             {
                 throw new ArgumentNullException(Messages.uq());
             }
 
-            float r = 0;
+            float length = 0;
             switch (_axle)
             {
                 case 0:
-                    var l = keykoints!.First(x => x.Name == Messages.uu());
-                    var r1 = keykoints!.First(x => x.Name == Messages.uv());
-                    r = Math.Max(l.Y, r1.Y);
-                    l = keykoints!.First(x => x.Name == Messages.us());
-                    r1 = keykoints!.First(x => x.Name == Messages.ut());
-                    r -= Math.Min(l.Y, r1.Y);
-                    r = Math.Abs(r);
-                    if (r < human.Width * 0.1f || r > human.Width)
+                    var first = keypoints.First(x => x.Name == Messages.uu());
+                    var second = keypoints.First(x => x.Name == Messages.uv());
+                    length = Math.Max(first.Y, second.Y);
+                    first = keypoints.First(x => x.Name == Messages.us());
+                    second = keypoints.First(x => x.Name == Messages.ut());
+                    length -= Math.Min(first.Y, second.Y);
+                    length = Math.Abs(length);
+                    if (length < human.Width * 0.1f || length > human.Width)
                     {
                         return -1;
                     }
                     break;
                 case 1:
-                    l = keykoints!.First(x => x.Name == Messages.ur());
-                    r = l.Y;
-                    l = keykoints!.First(x => x.Name == Messages.wc());
-                    r1 = keykoints!.First(x => x.Name == Messages.we());
-                    r -= Math.Min(l.Y, r1.Y);
-                    r = Math.Abs(r);
-                    if (r < human.Height * 0.1f || r > human.Height)
+                    first = keypoints.First(x => x.Name == Messages.ur());
+                    length = first.Y;
+                    first = keypoints.First(x => x.Name == Messages.wc());
+                    second = keypoints.First(x => x.Name == Messages.we());
+                    length -= Math.Min(first.Y, second.Y);
+                    length = Math.Abs(length);
+                    if (length < human.Height * 0.1f || length > human.Height)
                     {
                         return -1;
                     }
@@ -126,7 +126,7 @@ namespace PostureRules
                     break;
             }
 
-            return r;
+            return length;
         }
 
         private bool NameIs(Keypoint keypoint)
@@ -157,29 +157,29 @@ namespace PostureRules
             {
                 return 0;
             }
-            var point0 = GetPointImage(point, human.Height);
+            var value = GetPointImage(point, human.Height);
             if (!_lastPoint.HasValue)
             {
-                _lastPoint = point0;
+                _lastPoint = value;
                 if (TrackRecorded)
                 {
-                    _points.Add(point0);
+                    _points.Add(value);
                 }
                 return 0;
             }
-            _trackeds.Enqueue(point0);
-            if (_trackeds.Count < 3)
+            _window.Enqueue(value);
+            if (_window.Count < 3)
             {
                 return 0;
             }
-            if (_trackeds.Count > 3)
+            if (_window.Count > 3)
             {
-                _ = _trackeds.Dequeue();
+                _ = _window.Dequeue();
             }
-            var ppp = _trackeds.ToArray();
-            var p1 = ppp[0];
-            var p2 = ppp[1];
-            var p3 = ppp[2];
+            var window = _window.ToArray();
+            var p1 = window[0];
+            var p2 = window[1];
+            var p3 = window[2];
             short flag = 0;
             if (p2 <= p1 && p2 < p3)
             {
@@ -193,21 +193,21 @@ namespace PostureRules
             {
                 return 0;
             }
-            var s = GetHumanCenter(human);
-            if (s == -1)
+            var referenceLength = GetReferenceLength(human);
+            if (referenceLength == -1)
             {
                 return 0;
             }
-            float avg = s;
-            if (_lasttrackeds.Count >= 5)
+            float avg = referenceLength;
+            if (_referenceLengths.Count >= 5)
             {
-                avg += _lasttrackeds.TakeLast(4).Sum();
+                avg += _referenceLengths.TakeLast(4).Sum();
                 avg /= 5;
             }
-            else if (_lasttrackeds.Count > 0)
+            else if (_referenceLengths.Count > 0)
             {
-                avg += _lasttrackeds.Sum();
-                avg /= _lasttrackeds.Count + 1;
+                avg += _referenceLengths.Sum();
+                avg /= _referenceLengths.Count + 1;
             }
 
             var delta = Math.Abs(p2 - _lastPoint!.Value);
@@ -223,10 +223,10 @@ namespace PostureRules
             }
             var previous = _lastPoint;
             _lastPoint = p2;
-            _lasttrackeds.Enqueue(s);
-            if (_lasttrackeds.Count > 5)
+            _referenceLengths.Enqueue(referenceLength);
+            if (_referenceLengths.Count > 5)
             {
-                _ = _lasttrackeds.Dequeue();
+                _ = _referenceLengths.Dequeue();
             }
             OnTracked?.Invoke(previous, p2);
             return flag;
@@ -238,8 +238,8 @@ namespace PostureRules
         public void Reset()
         {
             _lastPoint = null;
-            _lasttrackeds.Clear();
-            _trackeds.Clear();
+            _referenceLengths.Clear();
+            _window.Clear();
             _points.Clear();
         }
         #endregion

@@ -100,7 +100,7 @@ class PointTracker : IPointTracker
             var deltaPoint = Math.Abs(Points.LastOrDefault() - node);
 
             //计算身长
-            var shen = 0.0f;
+            var bodyLength = 0.0f;
             switch (this.Axle)
             {
                 //横坐标
@@ -108,12 +108,12 @@ class PointTracker : IPointTracker
                     {
                         var pointA = keypoints.First(m => m.Name == Messages.uu());
                         var pointB = keypoints.First(m => m.Name == Messages.uv());
-                        shen = Math.Max(pointA.Y, pointB.Y);
+                        bodyLength = Math.Max(pointA.Y, pointB.Y);
 
                         pointA = keypoints.First(m => m.Name == Messages.us());
                         pointB = keypoints.First(m => m.Name == Messages.ut());
-                        shen -= Math.Min(pointA.Y, pointB.Y);
-                        shen = Math.Abs(shen);
+                        bodyLength -= Math.Min(pointA.Y, pointB.Y);
+                        bodyLength = Math.Abs(bodyLength);
                     }
                     break;
 
@@ -121,20 +121,20 @@ class PointTracker : IPointTracker
                 case 1:
                     {
                         var point = keypoints.First(m => m.Name == Messages.ur());
-                        shen = point.Y;
+                        bodyLength = point.Y;
 
                         point = keypoints.First(m => m.Name == Messages.wc());
                         var point2 = keypoints.First(m => m.Name == Messages.we());
-                        shen -= Math.Min(point.Y, point2.Y);
-                        shen = Math.Abs(shen);
+                        bodyLength -= Math.Min(point.Y, point2.Y);
+                        bodyLength = Math.Abs(bodyLength);
                     }
                     break;
             }
 
-            var isHit = deltaPoint / shen >= this.Amplitude;
+            var isHit = deltaPoint / bodyLength >= this.Amplitude;
             if (!isHit)
             {
-                Zalvevan.AiSports.Common.DebugTracker.Output(Messages.agg(), $"{Messages.agh()}{deltaPoint}{Messages.agi()}{shen}{Messages.agi()}{deltaPoint / shen}{Messages.agi()}{this.Amplitude}");
+                Zalvevan.AiSports.Common.DebugTracker.Output(Messages.agg(), $"{Messages.agh()}{deltaPoint}{Messages.agi()}{bodyLength}{Messages.agi()}{deltaPoint / bodyLength}{Messages.agi()}{this.Amplitude}");
             }
 
             return isHit;

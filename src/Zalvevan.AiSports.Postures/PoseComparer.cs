@@ -170,16 +170,16 @@ class PoseComparer : IPoseComparer
             {
                 if (prefix is null || (isLeft && !name.StartsWith(prefix)))
                 {
-                    var ekeypoints = keypoints;
+                    var sideKeypoints = keypoints;
                     if (prefix is not null)
                     {
-                        ekeypoints = keypoints.Where(x => !x.StartsWith(prefix)).ToArray();
+                        sideKeypoints = keypoints.Where(x => !x.StartsWith(prefix)).ToArray();
                     }
                     {
                         scorePart = new PoseSimilarityPartItem()
                         {
                             Key = name,
-                            Score = Score(standardAnalyzer, testAnalyzer, ekeypoints),
+                            Score = Score(standardAnalyzer, testAnalyzer, sideKeypoints),
                             Summary = summary
                         };
 

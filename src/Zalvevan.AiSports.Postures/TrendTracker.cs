@@ -88,9 +88,9 @@ namespace PostureRules
             }
 
             // 走势变化转换
-            ChangeTrend event0Trend = trend == ChangeTrend.Falling ? ChangeTrend.RisingToFalling : ChangeTrend.FailingToRising;
+            ChangeTrend turn = trend == ChangeTrend.Falling ? ChangeTrend.RisingToFalling : ChangeTrend.FailingToRising;
 
-            TrackResult cross = new(_prevValue.Value, _prevTrend.Value, event0Trend, true);
+            TrackResult cross = new(_prevValue.Value, _prevTrend.Value, turn, true);
             _prevValue = value;
             _prevTrend = trend;
 

@@ -52,10 +52,10 @@ internal class HumanRotator : IHumanRotator
             throw new ArgumentNullException(Messages.uq());
         }
 
-        var clonehumn = human.Clone();
-        foreach (var k in clonehumn.Keypoints)
+        var clone = human.Clone();
+        foreach (var k in clone.Keypoints)
         {
-            k.X = clonehumn.Width - k.X;
+            k.X = clone.Width - k.X;
             if (k.Name.StartsWith(Messages.afo()))
             {
                 k.Name = k.Name.Replace(Messages.afo(), Messages.afp());
@@ -66,7 +66,7 @@ internal class HumanRotator : IHumanRotator
             }
         }
 
-        return clonehumn;
+        return clone;
     }
 
     public Human Rotate(Human human, float angle)
@@ -76,20 +76,20 @@ internal class HumanRotator : IHumanRotator
             throw new ArgumentNullException(Messages.uq());
         }
 
-        var clonehumn = human.Clone();
+        var clone = human.Clone();
         if (Math.Abs(angle) < 1 || angle < -180 || float.IsNaN(angle))
         {
-            return clonehumn;
+            return clone;
         }
-        var humanbox = clonehumn.GetBodyRange();
-        var pivotX = humanbox.Width / 2 + humanbox.X;
-        var pivotY = humanbox.Height / 2 + humanbox.Y;
-        foreach (var k in clonehumn.Keypoints)
+        var bodyRange = clone.GetBodyRange();
+        var pivotX = bodyRange.Width / 2 + bodyRange.X;
+        var pivotY = bodyRange.Height / 2 + bodyRange.Y;
+        foreach (var k in clone.Keypoints)
         {
             RotatePoint(pivotX, pivotY, k, angle);
         }
 
-        return clonehumn;
+        return clone;
     }
 
     public Human RotateToUpright(Human human)
@@ -99,25 +99,25 @@ internal class HumanRotator : IHumanRotator
             throw new ArgumentNullException(Messages.uq());
         }
 
-        var clonehumn = human.Clone();
-        var humanbox = clonehumn.GetBodyRange();
-        var p1 = new PointF();
-        p1.X = humanbox.Width / 2 + humanbox.X;
-        p1.Y = humanbox.Height / 2 + humanbox.Y;
-        var p2 = new PointF(p1.X, 0);
-        var kk = human.Keypoints.FirstOrDefault(x => x.Name == Messages.ur());
-        if (kk == null)
+        var clone = human.Clone();
+        var bodyRange = clone.GetBodyRange();
+        var center = new PointF();
+        center.X = bodyRange.Width / 2 + bodyRange.X;
+        center.Y = bodyRange.Height / 2 + bodyRange.Y;
+        var top = new PointF(center.X, 0);
+        var nose = human.Keypoints.FirstOrDefault(x => x.Name == Messages.ur());
+        if (nose == null)
         {
-            return clonehumn;
+            return clone;
         }
-        var p3 = new PointF(kk.X, kk.Y);
+        var nosePoint = new PointF(nose.X, nose.Y);
 
-        var angle = PostureUtility.Angle(p1, p2, p3);
-        if (kk.X < p1.X)
+        var angle = PostureUtility.Angle(center, top, nosePoint);
+        if (nose.X < center.X)
         {
             angle = -angle;
         }
-        return Rotate(clonehumn, angle);
+        return Rotate(clone, angle);
     }
     #endregion
 }

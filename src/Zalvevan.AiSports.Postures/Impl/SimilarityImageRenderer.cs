@@ -40,17 +40,17 @@ namespace PostureRules
         /// <param name="minTextLocY">最小的Y坐标值。</param>
         private void DrawParts(IImageProcessingContext image, PoseSimilarity similarityResult, float minTextLocY)
         {
-            var innerPadding_top = 12;
-            var innerPadding_left = 12;
+            var innerPaddingLeft = 12;
+            var innerPaddingTop = 12;
             // 文字颜色
             var fontColor = Color.Black;
             //数字颜色
             var numberColor = Color.Green;
 
-            var minLocY = minTextLocY + innerPadding_left;
+            var minLocY = minTextLocY + innerPaddingTop;
             var score = similarityResult.Score;
             var font = new Font(SimilarityImageRenderer.MiSansFont, 17, FontStyle.Bold);
-            var textLoc = new PointF(innerPadding_top, minLocY);
+            var textLoc = new PointF(innerPaddingLeft, minLocY);
             var textOptions = new RichTextOptions(font)
             {
                 Origin = textLoc,
@@ -64,7 +64,7 @@ namespace PostureRules
             image.DrawText(text, font, fontColor, textLoc);
 
             text = score.ToString();
-            image.DrawText(text, font, numberColor, new PointF(innerPadding_top + drawingSize.Width + 14, minLocY));
+            image.DrawText(text, font, numberColor, new PointF(innerPaddingLeft + drawingSize.Width + 14, minLocY));
 
             // 各项内容
             minLocY += 24;
@@ -78,7 +78,7 @@ namespace PostureRules
                 image.DrawText(text, font, fontColor, textLoc);
 
                 // 评分
-                image.DrawText(part.Score.ToString()!, font, Color.Blue, new PointF(innerPadding_top + drawingSize.Width + 14, minLocY));
+                image.DrawText(part.Score.ToString()!, font, Color.Blue, new PointF(innerPaddingLeft + drawingSize.Width + 14, minLocY));
 
                 minLocY += 24;
             }
@@ -91,7 +91,7 @@ namespace PostureRules
         /// <param name="standard">标准姿态模型。</param>
         /// <param name="test">样本姿态模型。</param>
         /// <param name="angles">各关键点的角度值。</param>
-        private void DrawLanguages(IImageProcessingContext image, Human standard, Human test, IDictionary<string, double> angles)
+        private void DrawConnections(IImageProcessingContext image, Human standard, Human test, IDictionary<string, double> angles)
         {
             var font = new Font(SimilarityImageRenderer.MiSansFont, 12);
          
@@ -153,26 +153,26 @@ namespace PostureRules
             if (!File.Exists(sampleImage))
                 throw new FileNotFoundException("指定的样本图像文件不存在。");
 
-            var w = standardHuman.Width + sampleHuman.Width;
+            var width = standardHuman.Width + sampleHuman.Width;
 
             int maxLocY = int.Max((int)Math.Round(standardHuman.Height, 0), (int)Math.Round(sampleHuman.Height, 0));
-            var h = maxLocY + (similarityResult.Parts!.Count * 28) + 12;
+            var height = maxLocY + (similarityResult.Parts!.Count * 28) + 12;
 
-            using var image = new Image<Rgba32>((int)w, (int)h);
+            using var image = new Image<Rgba32>((int)width, height);
             image.Mutate(x =>
             {
                 // 绘制为白底图像
                 x.BackgroundColor(Color.White);
 
                 // 绘制图像
-                var standardImage2 = SixLabors.ImageSharp.Image.Load(standardImage);
-                x.DrawImage(standardImage2, 1f);
-                standardImage2.Dispose();
+                var standardPicture = SixLabors.ImageSharp.Image.Load(standardImage);
+                x.DrawImage(standardPicture, 1f);
+                standardPicture.Dispose();
 
-                var sampleOffset = new Point(standardImage2.Width, 0);
-                var sampleImage2 = SixLabors.ImageSharp.Image.Load(sampleImage);
-                x.DrawImage(sampleImage2, sampleOffset, 1f);
-                sampleImage2.Dispose();
+                var sampleOffset = new Point(standardPicture.Width, 0);
+                var samplePicture = SixLabors.ImageSharp.Image.Load(sampleImage);
+                x.DrawImage(samplePicture, sampleOffset, 1f);
+                samplePicture.Dispose();
 
                 // ~ 绘制各种文本信息
                 this.DrawParts(x, similarityResult, maxLocY);

@@ -5,14 +5,14 @@ namespace PostureRules;
 internal class JointAngle
 {
     #region Private Fields
-    private string _action;
+    private string _key;
     private float _angle;
-    private string _mark;
+    private string _label;
     #endregion
 
     #region Public Properties
-    public string Key { get => _action; set => _action = value; }
+    public string Key { get => _key; set => _key = value; }
     public float Angle { get => _angle; set => _angle = value; }
-    public string Label { get => _mark; set => _mark = value; }
+    public string Label { get => _label; set => _label = value; }
     #endregion
 }

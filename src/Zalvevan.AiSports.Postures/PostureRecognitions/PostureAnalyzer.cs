@@ -8,12 +8,12 @@ namespace PostureRules;
 internal class PostureAnalyzer
 {
     #region Private Fields
-    private readonly List<JointTriplet> _recoveries;
+    private readonly List<JointTriplet> _triplets;
 
     private readonly Human _human;
     private string _camera;
     private string _posture;
-    private List<JointAngle> _actions;
+    private List<JointAngle> _angles;
     #endregion
 
     #region Construction
@@ -21,7 +21,7 @@ internal class PostureAnalyzer
     {
         Subject = human ?? throw new ArgumentNullException(Messages.uq());
         SetIfStandingLying();
-        _recoveries =
+        _triplets =
         [
             new JointTriplet(Messages.uu(), Messages.ur(), Messages.us(), Messages.yb()),
             new JointTriplet(Messages.uv(), Messages.ur(), Messages.ut(), Messages.yc()),
@@ -48,7 +48,7 @@ internal class PostureAnalyzer
     public Human Subject { get => _human; init => _human = value; }
     public string Posture { get => _posture; private set => _posture = value; }
     public string CameraView { get => _camera; private set => _camera = value; }
-    public List<JointAngle> Angles { get => _actions; private set => _actions = value; }
+    public List<JointAngle> Angles { get => _angles; private set => _angles = value; }
     #endregion
 
     #region Private Methods
@@ -70,22 +70,22 @@ internal class PostureAnalyzer
     private void ComputeAngles()
     {
         Angles = new List<JointAngle>();
-        foreach (var triplet in _recoveries)
+        foreach (var triplet in _triplets)
         {
-            var actiontype = new JointAngle
+            var jointAngle = new JointAngle
             {
                 Key = $"{triplet.Start}{Messages.yp()}{triplet.Vertex}{Messages.yp()}{triplet.End}",
                 Angle = -1f,
                 Label = triplet.Label
             };
-            Angles.Add(actiontype);
+            Angles.Add(jointAngle);
 
             var start = Subject.Keypoints?.FirstOrDefault(x => x.Name == triplet.Start);
             var vertex = Subject.Keypoints?.FirstOrDefault(x => x.Name == triplet.Vertex);
             var end = Subject.Keypoints?.FirstOrDefault(x => x.Name == triplet.End);
             if (start != null && vertex != null && end != null)
             {
-                actiontype.Angle = PostureUtility.Angle(start, vertex, end);
+                jointAngle.Angle = PostureUtility.Angle(start, vertex, end);
             }
         }
     }

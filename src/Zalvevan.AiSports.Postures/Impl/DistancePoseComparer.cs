@@ -12,9 +12,9 @@ namespace PostureRules
     /// <summary>
     /// 提供姿态对比服务实现。
     /// </summary>
-    internal class PoseComparer2 : IPoseComparer
+    internal class DistancePoseComparer : IPoseComparer
     {
-        static PoseComparer2()
+        static DistancePoseComparer()
         {
             LicenseValidator.Validate();
         }
@@ -90,34 +90,34 @@ namespace PostureRules
         /// <summary>
         /// 计算两个向量的欧式几何结果，得到的就是两个关键点之间的直线距离
         /// </summary>
-        /// <param name="standartValue">标准向量</param>
+        /// <param name="standardValue">标准向量</param>
         /// <param name="testValue">测试向量</param>
         /// <returns>欧式距离</returns>
-        private float CalcDis(Keypoint standartValue, Keypoint testValue)
+        private float Distance(Keypoint standardValue, Keypoint testValue)
         {
-            Vector2 sptV = new(standartValue.X, standartValue.Y);
-            Vector2 tptV = new(testValue.X, testValue.Y);
-            return Vector2.Distance(sptV, tptV);
+            Vector2 standardVector = new(standardValue.X, standardValue.Y);
+            Vector2 testVector = new(testValue.X, testValue.Y);
+            return Vector2.Distance(standardVector, testVector);
         }
 
         /// <summary>
         /// 计算两个向量余弦角度结果。
         /// </summary>
-        /// <param name="standartValue">标准向量。</param>
+        /// <param name="standardValue">标准向量。</param>
         /// <param name="testValue">测试向量。</param>
         /// <returns>余弦角度值，范围 [-1, 1]。</returns>
-        /// <exception cref="ArgumentNullException">如果 standartValue 或 testValue 为空引用。</exception>
-        private double Cosine(Keypoint standartValue, Keypoint testValue)
+        /// <exception cref="ArgumentNullException">如果 standardValue 或 testValue 为空引用。</exception>
+        private double Cosine(Keypoint standardValue, Keypoint testValue)
         {
-            if (standartValue == null)
-                throw new ArgumentNullException(nameof(standartValue));
+            if (standardValue == null)
+                throw new ArgumentNullException(nameof(standardValue));
             if (testValue == null)
                 throw new ArgumentNullException(nameof(testValue));
 
-            var dotProduct = standartValue.X * testValue.X;
-            dotProduct += standartValue.Y * testValue.Y;
+            var dotProduct = standardValue.X * testValue.X;
+            dotProduct += standardValue.Y * testValue.Y;
 
-            var magnitudeA = Math.Sqrt(standartValue.X * standartValue.X + standartValue.Y * standartValue.Y);
+            var magnitudeA = Math.Sqrt(standardValue.X * standardValue.X + standardValue.Y * standardValue.Y);
             var magnitudeB = Math.Sqrt(testValue.X * testValue.X + testValue.Y * testValue.Y);
 
             if (magnitudeA == 0 || magnitudeB == 0)
@@ -142,7 +142,7 @@ namespace PostureRules
             ArgumentNullException.ThrowIfNull(standard);
             ArgumentNullException.ThrowIfNull(test);
 
-            var standartKeypoints = this.TransitHumanKeypoints(standard);
+            var standardKeypoints = this.TransitHumanKeypoints(standard);
             var testKeypoints = this.TransitHumanKeypoints(test);
 
             // 相似关键点之间的【欧式距离】转【相似度】
@@ -152,21 +152,21 @@ namespace PostureRules
                 Parts = []
             };
             Dictionary<string, float> keypointMapping = [];
-            foreach (var standartKeypoint in standartKeypoints)
+            foreach (var standardKeypoint in standardKeypoints)
             {
                 // 计算每个点的相似系数
-                var testKeypoint = testKeypoints.FirstOrDefault(x => x.Name == standartKeypoint.Name);
+                var testKeypoint = testKeypoints.FirstOrDefault(x => x.Name == standardKeypoint.Name);
                 if (testKeypoint == null)
                 {
-                    keypointMapping.Add(standartKeypoint.Name!, 0);
+                    keypointMapping.Add(standardKeypoint.Name!, 0);
                     continue;
                 }
-                var simi = 1 - CalcDis(standartKeypoint, testKeypoint);
-                keypointMapping.Add(standartKeypoint.Name!, simi);
+                var similarity = 1 - Distance(standardKeypoint, testKeypoint);
+                keypointMapping.Add(standardKeypoint.Name!, similarity);
             }
 
             // 对每个部位进行综合评分
-            foreach (var poseMapping in PoseComparer2.KEYPOINT_CLASSIFY)
+            foreach (var poseMapping in DistancePoseComparer.KEYPOINT_CLASSIFY)
             {
                 var itemValue = keypointMapping
                                 .Where(x => poseMapping.Value.Contains(x.Key))
@@ -181,9 +181,9 @@ namespace PostureRules
                 });
             }
 
-            var numerator = (float)0;
+            var numerator = 0f;
             var denominator = 0;
-            foreach (var item in PoseComparer2.KEYPOINT_WEIGHT)
+            foreach (var item in DistancePoseComparer.KEYPOINT_WEIGHT)
             {
                 numerator += keypointMapping.GetOrDefault(item.Key, 0) * item.Value;
                 denominator += item.Value;
