@@ -369,13 +369,13 @@ namespace Zalvevan.AiSports.Postures.Sports
         /// <summary>
         /// 通知“计数变化”的事件
         /// </summary>
-        protected void EmitTick(int nubmers = 1)
+        protected void EmitTick(int count = 1)
         {
             if (!IsCounting)
             {
                 return;
             }
-            Counts += nubmers;
+            Counts += count;
             OnTicked?.Invoke(Counts, Times);
         }
 
@@ -506,25 +506,25 @@ namespace Zalvevan.AiSports.Postures.Sports
                 return "00:00";
             }
             List<string> timeList = new List<string>();
-            string zero;
+            string segment;
             if (times >= 3600)
             {
-                zero = (times / 3600).ToString().PadLeft(2, '0');
-                timeList.Add(zero);
+                segment = (times / 3600).ToString().PadLeft(2, '0');
+                timeList.Add(segment);
                 times = times % 3600;
             }
             if (times >= 60)
             {
-                zero = (times / 60).ToString().PadLeft(2, '0');
-                timeList.Add(zero);
+                segment = (times / 60).ToString().PadLeft(2, '0');
+                timeList.Add(segment);
                 times = times % 60;
             }
             else
             {
                 timeList.Add("00");
             }
-            zero = times.ToString().PadLeft(2, '0');
-            timeList.Add(zero);
+            segment = times.ToString().PadLeft(2, '0');
+            timeList.Add(segment);
             var formated = string.Join(':', timeList.ToArray());
             return formated;
         }
@@ -554,18 +554,18 @@ namespace Zalvevan.AiSports.Postures.Sports
             {
                 throw new ArgumentNullException(nameof(name));
             }
-            var is在里 = registry.Any(x => x.Key.Equals(key, StringComparison.OrdinalIgnoreCase));
-            if (is在里)
+            var registered = registry.Any(x => x.Key.Equals(key, StringComparison.OrdinalIgnoreCase));
+            if (registered)
             {
                 throw new Exception($"{key}重复调用了注册方法");
             }
-            var res = new RegistryEntry()
+            var entry = new RegistryEntry()
             {
                 Key = key,
                 Name = name,
                 Target = typeof(T)
             };
-            registry.Add(res);
+            registry.Add(entry);
         }
 
         /// <summary>

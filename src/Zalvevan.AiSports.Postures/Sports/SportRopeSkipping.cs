@@ -25,7 +25,7 @@ public class SportRopeSkipping : SportBase
     /// <summary>
     /// 判定组件
     /// </summary>
-    private readonly RuleCalculator _definitionVertical;
+    private readonly RuleCalculator _calculator;
 
     /// <summary>
     /// 轨迹组件
@@ -46,7 +46,7 @@ public class SportRopeSkipping : SportBase
         View = CameraViews.FrontBack;
         Equipment = false;
 
-        _definitionVertical = new RuleCalculator(0.3f);
+        _calculator = new RuleCalculator(0.3f);
         _trackingShake = new PeakTracker(Constants.StrKeyCenter, 1) { Amplitude = 0.05f };
 
         InitialRules();
@@ -127,7 +127,7 @@ public class SportRopeSkipping : SportBase
         if (IsCounting == false) return;
         if (Equals(human, null)) return;
 
-        var resultFraming = _definitionVertical.Calculating(human, Rules[Constants.StrRuleFraming]);
+        var resultFraming = _calculator.Calculating(human, Rules[Constants.StrRuleFraming]);
         if (resultFraming == false) return;
 
         var pointLeft = human.Keypoints.FirstOrDefault(keypoint => keypoint.Name == Constants.StrKeyLeftShoulder);
@@ -155,7 +155,7 @@ public class SportRopeSkipping : SportBase
         var flag = _trackingShake.Tracking(humanPlus);
         if (flag != 1) return;
 
-        var resultCounting = _definitionVertical.Calculating(human, Rules[Constants.StrRuleCounting]);
+        var resultCounting = _calculator.Calculating(human, Rules[Constants.StrRuleCounting]);
         if (resultCounting == false) return;
 
         CountTimes();

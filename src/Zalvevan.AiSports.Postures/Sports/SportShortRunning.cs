@@ -53,8 +53,8 @@ public class SportShortRunning : SportBase
     private void HandleStop()
     {
         Stop();
-        var t = DateTime.Now - _time!.Value;
-        var total = (int)t.TotalMilliseconds;
+        var elapsed = DateTime.Now - _time!.Value;
+        var total = (int)elapsed.TotalMilliseconds;
         _time = null;
 
         Times = total;

@@ -28,7 +28,7 @@ public class SportSitForwardBend : SportBase
     /// <summary>
     /// 判定组件
     /// </summary>
-    private readonly RuleCalculator _definitionVertical;
+    private readonly RuleCalculator _calculator;
 
     /// <summary>
     /// 可用节点集合
@@ -55,7 +55,7 @@ public class SportSitForwardBend : SportBase
         Equipment = false;
         MeasureApparatusKey = Constants.StrApparatusSitMeasure;
 
-        _definitionVertical = new RuleCalculator(0.3f);
+        _calculator = new RuleCalculator(0.3f);
         _arrayAvailableKeys =
         [
             Constants.StrKeypointLeftShoulder,
@@ -85,7 +85,7 @@ public class SportSitForwardBend : SportBase
             RightKey = Constants.StrKeyLeftAnkle,
             Offset = 20f,
         };
-        var ruleHorizonRight = new CalcHorizontalRule
+        var ruleHorizontalRight = new CalcHorizontalRule
         {
             Name = $"{Constants.StrKeyRight}{Constants.StrKeyShoulder}{Constants.StrKeyNeck}{Constants.StrKeyWrist}在{Constants.StrKeyCenter}左右",
             LeftKey = Constants.StrKeyRightHip,
@@ -99,7 +99,7 @@ public class SportSitForwardBend : SportBase
             Rules =
             [
                 ruleHorizontalLeft,
-                ruleHorizonRight
+                ruleHorizontalRight
             ]
         };
 
@@ -189,7 +189,7 @@ public class SportSitForwardBend : SportBase
             return;
         }
         
-        var result = _definitionVertical.Calculating(human, Rules[Constants.StrRuleFraming]);
+        var result = _calculator.Calculating(human, Rules[Constants.StrRuleFraming]);
         if (result == false)
         {
             _down = -1;
@@ -249,7 +249,7 @@ public class SportSitForwardBend : SportBase
     /// <inheritdoc />
     public override string GetFormatCounts()
     {
-        var count = Math.Round((double)(Counts / 10f), 2, MidpointRounding.AwayFromZero);
+        var count = Math.Round(Counts / 10f, 2, MidpointRounding.AwayFromZero);
         return $" {count} cm";
     }
 

@@ -30,7 +30,7 @@ public class SportSitUp : SportBase
     /// <summary>
     /// 判定组件
     /// </summary>
-    private readonly RuleCalculator _definitionVertical;
+    private readonly RuleCalculator _calculator;
 
     #endregion
 
@@ -46,7 +46,7 @@ public class SportSitUp : SportBase
         View = CameraViews.Side;
         Equipment = false;
 
-        _definitionVertical = new RuleCalculator(0.3f);
+        _calculator = new RuleCalculator(0.3f);
         InitialRules();
     }
 
@@ -170,12 +170,12 @@ public class SportSitUp : SportBase
         if (IsCounting == false) return;
         if (Equals(human, null)) return;
 
-        var resultLand = _definitionVertical.Calculating(human, Rules[Constants.StrRuleLandOrStand]);
+        var resultLand = _calculator.Calculating(human, Rules[Constants.StrRuleLandOrStand]);
         if (resultLand == false) return;
 
         if (_statePrev != 1)
         {
-            var resultStand = _definitionVertical.Calculating(human, Rules[Constants.StrRuleStand]);
+            var resultStand = _calculator.Calculating(human, Rules[Constants.StrRuleStand]);
             if (resultStand)
             {
                 _statePrev = 1;
@@ -185,7 +185,7 @@ public class SportSitUp : SportBase
 
         if (_statePrev == 1)
         {
-            var resultCount = _definitionVertical.Calculating(human, Rules[Constants.StrRuleCounting]);
+            var resultCount = _calculator.Calculating(human, Rules[Constants.StrRuleCounting]);
             if (resultCount)
             {
                 _statePrev = 2;

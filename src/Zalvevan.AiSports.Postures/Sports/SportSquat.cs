@@ -51,7 +51,7 @@ namespace Zalvevan.AiSports.Postures.Sports
         {
             Rules = [];
 
-            CalcLogicAndRule calcLogicGatherRuleA = new()
+            CalcLogicAndRule standRule = new()
             {
                 Name = Messages.aej(),
                 Rules =
@@ -60,9 +60,9 @@ namespace Zalvevan.AiSports.Postures.Sports
                     new CalcStandRule(){ Name=Messages.acn()},
                 ]
             };
-            Rules.Add(Messages.ui(), calcLogicGatherRuleA);
+            Rules.Add(Messages.ui(), standRule);
 
-            CalcLogicOrRule calcLogicGatherRuleB = new()
+            CalcLogicOrRule armStraightRule = new()
             {
                 Name = Messages.aek(),
                 Rules =
@@ -75,7 +75,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             };
 
 
-            CalcLogicOrRule calcLogicGatherRuleC = new()
+            CalcLogicOrRule armForwardRule = new()
             {
                 Name = Messages.aen(),
                 Rules =
@@ -88,7 +88,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             };
 
 
-            CalcLogicOrRule calcLogicGatherRuleD = new()
+            CalcLogicOrRule hipBendRule = new()
             {
                 Name = Messages.aeq(),
                 Rules =
@@ -101,7 +101,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             };
 
             // 顶端规则
-            CalcLogicAndRule calcLogicGatherRuleMainA = new()
+            CalcLogicAndRule squatRule = new()
             {
                 Name = Messages.aet(),
                 Rules =
@@ -109,13 +109,13 @@ namespace Zalvevan.AiSports.Postures.Sports
                     // 以开始的规则为准
                     new CalcWholeRule(){ Name=Messages.abt()}  ,
                     // 站姿
-                    calcLogicGatherRuleB,
-                    calcLogicGatherRuleC,
-                    calcLogicGatherRuleD
+                    armStraightRule,
+                    armForwardRule,
+                    hipBendRule
                 ]
             };
 
-            Rules.Add(Messages.xc(), calcLogicGatherRuleMainA);
+            Rules.Add(Messages.xc(), squatRule);
         }
 
         /// <inheritdoc/>

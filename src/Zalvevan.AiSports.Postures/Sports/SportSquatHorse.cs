@@ -49,7 +49,7 @@ namespace Zalvevan.AiSports.Postures.Sports
         {
             Rules = [];
 
-            CalcLogicOrRule calcLogicGatherRuleA = new()
+            CalcLogicOrRule kneeBendRule = new()
             {
                 Name = Messages.aeu(),
                 Rules =
@@ -61,7 +61,7 @@ namespace Zalvevan.AiSports.Postures.Sports
                 ]
             };
 
-            CalcLogicOrRule calcLogicGatherRuleB = new()
+            CalcLogicOrRule armStraightRule = new()
             {
                 Name = Messages.aek(),
                 Rules =
@@ -74,7 +74,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             };
 
 
-            CalcLogicOrRule calcLogicGatherRuleC = new()
+            CalcLogicOrRule armForwardRule = new()
             {
                 Name = Messages.aen(),
                 Rules =
@@ -86,7 +86,7 @@ namespace Zalvevan.AiSports.Postures.Sports
                 ]
             };
 
-            CalcLogicAndRule calcLogicGatherRuleD = new()
+            CalcLogicAndRule horseStanceRule = new()
             {
                 Name = Messages.aex(),
                 Rules =
@@ -94,13 +94,13 @@ namespace Zalvevan.AiSports.Postures.Sports
                     // 以开始的规则为准
                     new CalcWholeRule(){ Name=Messages.abt()}  ,
                     // 站姿
-                    calcLogicGatherRuleA,
-                    calcLogicGatherRuleB,
-                    calcLogicGatherRuleC,
+                    kneeBendRule,
+                    armStraightRule,
+                    armForwardRule,
                 ]
             };
 
-            Rules.Add(Messages.adq(), calcLogicGatherRuleD);
+            Rules.Add(Messages.adq(), horseStanceRule);
         }
 
         /// <inheritdoc/>

@@ -89,15 +89,15 @@ namespace Zalvevan.AiSports.Postures.Sports
 
             if (_level != 1)
             {
-                BoundingBox beforeMatBox = MeasureApparatus.Apparatuses.FirstOrDefault(q => q.Label.Key == Messages.aka());
-                if (beforeMatBox == null || beforeMatBox.MaskLayer == null)
+                BoundingBox takeoffBox = MeasureApparatus.Apparatuses.FirstOrDefault(q => q.Label.Key == Messages.aka());
+                if (takeoffBox == null || takeoffBox.MaskLayer == null)
                 {
                     return;
                 }
 
-                bool isInRectA = beforeMatBox.MaskLayer.IsInside(new PointF(keypointLeft.X, keypointLeft.Y));
-                bool isInRectB = beforeMatBox.MaskLayer.IsInside(new PointF(keypointRight.X, keypointRight.Y));
-                if (isInRectA || isInRectB)
+                bool isLeftInside = takeoffBox.MaskLayer.IsInside(new PointF(keypointLeft.X, keypointLeft.Y));
+                bool isRightInside = takeoffBox.MaskLayer.IsInside(new PointF(keypointRight.X, keypointRight.Y));
+                if (isLeftInside || isRightInside)
                 {
                     _level = 1;
                     DebugTracker.Output(Messages.afb(), Messages.afd());
@@ -110,16 +110,16 @@ namespace Zalvevan.AiSports.Postures.Sports
             }
             else if (_level == 1)
             {
-                BoundingBox nowMatBox = MeasureApparatus.Apparatuses.FirstOrDefault(q => q.Label.Key == Messages.akb());
-                if (nowMatBox == null || nowMatBox.MaskLayer == null)
+                BoundingBox matBox = MeasureApparatus.Apparatuses.FirstOrDefault(q => q.Label.Key == Messages.akb());
+                if (matBox == null || matBox.MaskLayer == null)
                 {
                     return;
                 }
 
                 // 判断当前人物是否已经落在垫子之内
-                bool isInRectA = nowMatBox.MaskLayer.IsInside(new PointF(keypointLeft.X, keypointLeft.Y));
-                bool isInRectB = nowMatBox.MaskLayer.IsInside(new PointF(keypointRight.X, keypointRight.Y));
-                if (!isInRectA && !isInRectB)
+                bool isLeftInside = matBox.MaskLayer.IsInside(new PointF(keypointLeft.X, keypointLeft.Y));
+                bool isRightInside = matBox.MaskLayer.IsInside(new PointF(keypointRight.X, keypointRight.Y));
+                if (!isLeftInside && !isRightInside)
                 {
                     return;
                 }
@@ -129,7 +129,7 @@ namespace Zalvevan.AiSports.Postures.Sports
                 Point pointLeft = new((int)keypointLeft.X, (int)keypointLeft.Y);
                 Point pointRight = new((int)keypointRight.X, (int)keypointRight.Y);
                 ApparatusLongJumpDelineation measure = MeasureApparatus as ApparatusLongJumpDelineation;
-                float distance = Math.Min(measure.Measuring(pointLeft), measure.Measuring(pointRight)); ;
+                float distance = Math.Min(measure.Measuring(pointLeft), measure.Measuring(pointRight));
                 // 计数
                 CountTimes();
                 Counts = (int)distance;

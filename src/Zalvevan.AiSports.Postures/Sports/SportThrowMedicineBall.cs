@@ -40,13 +40,13 @@ namespace Zalvevan.AiSports.Postures.Sports
         private float MatchBox(BoundingBox box0, BoundingBox box1)
         {
             // 轴对齐盒子重叠。计算交集区域的宽度和高度
-            float interLeft = Math.Min(box0.RightX, box1.RightX) - Math.Max(box0.X, box1.X);
+            float interWidth = Math.Min(box0.RightX, box1.RightX) - Math.Max(box0.X, box1.X);
             float interHeight = Math.Min(box0.BottomY, box1.BottomY) - Math.Max(box0.Y, box1.Y);
-            interLeft = Math.Max(0, interLeft);
+            interWidth = Math.Max(0, interWidth);
             interHeight = Math.Max(0, interHeight);
 
             // 计算两者重叠面积占Box1面积的百分比
-            float inter = interLeft * interHeight;
+            float inter = interWidth * interHeight;
             float box1Area = box1.Width * box1.Height;
             return inter / box1Area;
         }
@@ -81,10 +81,10 @@ namespace Zalvevan.AiSports.Postures.Sports
                 return;
             }
 
-            BoundingBox track = MeasureApparatus.Apparatuses[0];
+            BoundingBox area = MeasureApparatus.Apparatuses[0];
 
             // 有垫子盒子。然后需要判定垫子是否重叠且占据实心球范围的90%以上
-            float coverage = MatchBox(track, ball);
+            float coverage = MatchBox(area, ball);
             if (coverage < 0.9)
             {
                 return;
