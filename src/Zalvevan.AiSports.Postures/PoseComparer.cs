@@ -8,7 +8,7 @@ class PoseComparer : IPoseComparer
     {
         #region Embed struct
 
-        private record struct PartRule(string Name, string[] Keypoints, float Weight, bool IsLeft, string Summary);
+        private record struct PartRule(string Name, string[] Keypoints, float Weight, bool IsSided, string Summary);
 
         #endregion
 
@@ -24,13 +24,13 @@ class PoseComparer : IPoseComparer
 
             this.parts =
                 [
-                    new() { Name=Messages.agj(), Keypoints=[Messages.agk(), Messages.agl()], Weight=1, IsLeft=true, Summary=Messages.agm() },
-                    new() { Name=Messages.agn(), Keypoints=[Messages.ago(),Messages.agp(),Messages.agq(),Messages.agr()], Weight=2, IsLeft=false, Summary=Messages.ags() },
-                    new() { Name=Messages.agt(), Keypoints=[Messages.agu(),Messages.agv()], Weight=1, IsLeft=true, Summary=Messages.agw() },
-                    new() { Name=Messages.abp(), Keypoints=[Messages.agx(),Messages.agy()], Weight=1, IsLeft=true, Summary=Messages.agz() },
-                    new() { Name=Messages.abq(), Keypoints=[Messages.aha(),Messages.ahb()], Weight=1, IsLeft=true, Summary=Messages.ahc() },
-                    new() { Name=Messages.ahd(), Keypoints=[Messages.ahe(),Messages.ahf()], Weight=1, IsLeft=true, Summary=Messages.ahg() },
-                    new() { Name=Messages.ahh(), Keypoints=[Messages.ahi(),Messages.ahj()], Weight=1, IsLeft=true, Summary=Messages.ahk() },
+                    new() { Name=Messages.agj(), Keypoints=[Messages.agk(), Messages.agl()], Weight=1, IsSided=true, Summary=Messages.agm() },
+                    new() { Name=Messages.agn(), Keypoints=[Messages.ago(),Messages.agp(),Messages.agq(),Messages.agr()], Weight=2, IsSided=false, Summary=Messages.ags() },
+                    new() { Name=Messages.agt(), Keypoints=[Messages.agu(),Messages.agv()], Weight=1, IsSided=true, Summary=Messages.agw() },
+                    new() { Name=Messages.abp(), Keypoints=[Messages.agx(),Messages.agy()], Weight=1, IsSided=true, Summary=Messages.agz() },
+                    new() { Name=Messages.abq(), Keypoints=[Messages.aha(),Messages.ahb()], Weight=1, IsSided=true, Summary=Messages.ahc() },
+                    new() { Name=Messages.ahd(), Keypoints=[Messages.ahe(),Messages.ahf()], Weight=1, IsSided=true, Summary=Messages.ahg() },
+                    new() { Name=Messages.ahh(), Keypoints=[Messages.ahi(),Messages.ahj()], Weight=1, IsSided=true, Summary=Messages.ahk() },
                 ];
         }
 
@@ -166,9 +166,9 @@ class PoseComparer : IPoseComparer
                 prefix = side == CameraViews.Left ? Messages.afp() : Messages.afo();
             }
 
-            foreach (var (name, keypoints, weight, isLeft, summary) in this.parts)
+            foreach (var (name, keypoints, weight, isSided, summary) in this.parts)
             {
-                if (prefix is null || (isLeft && !name.StartsWith(prefix)))
+                if (prefix is null || (isSided && !name.StartsWith(prefix)))
                 {
                     var sideKeypoints = keypoints;
                     if (prefix is not null)

@@ -131,13 +131,13 @@ public static class PostureUtility
     public static float IoU(BoundingBox box1, BoundingBox box2)
     {
         //计算交集区域
-        var left = Math.Min(box1.RightX, box2.RightX) - Math.Max(box1.X, box2.X);
-        var right = Math.Min(box1.BottomY, box2.BottomY) - Math.Max(box1.Y, box2.Y);
+        var interWidth = Math.Min(box1.RightX, box2.RightX) - Math.Max(box1.X, box2.X);
+        var interHeight = Math.Min(box1.BottomY, box2.BottomY) - Math.Max(box1.Y, box2.Y);
         //修正计算比较
-        left = Math.Max(0, left);
-        right = Math.Max(0, right);
+        interWidth = Math.Max(0, interWidth);
+        interHeight = Math.Max(0, interHeight);
         //计算交集
-        var intersection = left * right;
+        var intersection = interWidth * interHeight;
         //计算并集
         var union = box1.Width * box1.Height + box2.Width * box2.Height - intersection;
         var iou = intersection / union;

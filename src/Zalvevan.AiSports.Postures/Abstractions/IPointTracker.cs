@@ -2,7 +2,7 @@ using Zalvevan.AiSports.Inferences.Things;
 
 namespace Zalvevan.AiSports.Postures.Abstractions;
 
-public delegate void PointTracked(float? prev, float curret);
+public delegate void PointTracked(float? prev, float current);
 
 /// <summary>
 ///     关键点追踪器

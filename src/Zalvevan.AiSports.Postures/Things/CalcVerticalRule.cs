@@ -48,10 +48,6 @@ public class CalcVerticalRule : CalcBaseRule
         {
             return false;
         }
-        if (!base.Validate())
-        {
-            return false;
-        }
         if (string.IsNullOrWhiteSpace(UpperKey))
         {
             throw new NullReferenceException($"{nameof(UpperKey)}不能为空");
