@@ -137,11 +137,14 @@ public class SportTests
             ("hip", 150, 400), ("knee", 250, 400), ("ankle", 350, 400));
         var scale = Box("scale", 300, 340, 200, 40);
         var sport = Started("sit-forward-bend", s => s.MeasureApparatus = new ApparatusSitMeasure("sit-measure", scale, Box("baffle", 340, 300, 20, 100), 50));
+        var overBaffleOnly = Started("sit-forward-bend", s => s.MeasureApparatus = new ApparatusSitMeasure("sit-measure", Box("scale", 300, 365, 200, 40), Box("baffle", 340, 300, 20, 100), 50));
         sport.Pushing(reach);
+        overBaffleOnly.Pushing(reach);
         Thread.Sleep(3100);
         Assert.Equal(1, Feed(sport, reach));
         Assert.Equal(112, sport.Counts);
         Assert.Equal(" 11.2 cm", sport.GetFormatCounts());
+        Assert.Equal(1, Feed(overBaffleOnly, reach));
     }
 
     [Fact]

@@ -220,7 +220,7 @@ public class SportSitForwardBend : SportBase
         
         var target = new PointF(point!.X, point.Y);
         var insideLeft = bottom.MaskLayer.IsInside(target);
-        var insideRight = bottom.MaskLayer.IsInside(target);
+        var insideRight = baffle.MaskLayer.IsInside(target);
         if (insideLeft == false && insideRight == false) 
         {
             _down = -1;
