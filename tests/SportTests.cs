@@ -52,6 +52,8 @@ public class SportTests
         var frames = new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => skipping.Shift(0, dy)).ToArray();
         Assert.Equal(2, Feed(sport, frames));
         Assert.Equal(2, sport.Counts);
+        var oneArm = Poses.Standing().With("left_wrist", 330, 240);
+        Assert.Equal(2, Feed(Started("rope-skipping"), new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => oneArm.Shift(0, dy)).ToArray()));
         Assert.Equal(0, Feed(Started("rope-skipping"), new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => Poses.Standing().Shift(0, dy)).ToArray()));
     }
 

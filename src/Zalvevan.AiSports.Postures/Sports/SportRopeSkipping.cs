@@ -98,7 +98,7 @@ public class SportRopeSkipping : SportBase
             Angle = 95f,
             Offset = 50f
         };
-        var ruleArmOrArm = new CalcLogicAndRule
+        var ruleArmOrArm = new CalcLogicOrRule
         {
             Name = $"{Constants.StrKeyLeftArm}或{Constants.StrKeyRightArm}归",
             Rules =
