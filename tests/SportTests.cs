@@ -130,6 +130,10 @@ public class SportTests
         sport.Pushing(Poses.Standing());
         Assert.Equal(held, sport.Times);
         Assert.Equal($"00:0{held}", sport.GetFormatTimes());
+        sport.Pushing(horse);
+        Thread.Sleep(1100);
+        sport.Stop();
+        Assert.InRange(sport.Times, held + 1, held + 2);
     }
 
     [Fact]

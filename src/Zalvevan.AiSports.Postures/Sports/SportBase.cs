@@ -467,7 +467,6 @@ namespace Zalvevan.AiSports.Postures.Sports
             {
                 return;
             }
-            IsCounting = false;
             if (TickMode == TickMode.Count)
             {
                 FinishedTime = Saber.Timestamp();
@@ -477,6 +476,7 @@ namespace Zalvevan.AiSports.Postures.Sports
             {
                 PauseTime();
             }
+            IsCounting = false;
         }
 
         /// <summary>
