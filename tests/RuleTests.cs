@@ -163,5 +163,6 @@ public class RuleTests
 
         Assert.False(Check(standing, new CalcAngleRule { AngleKey = "neck", SecondKey = "nose", ThirdKey = "left_hip" }));
         Assert.False(Check(Poses.Of(("nose", 10, 10), ("left_hip", 10, 90)), new CalcStandRule()));
+        Assert.False(Check(Poses.Of(("nose", 240, 100), ("left_hip", 265, 300)), new CalcPositionRule { PositionKey = "nose", ReferenceKey = "left_hip" }));
     }
 }

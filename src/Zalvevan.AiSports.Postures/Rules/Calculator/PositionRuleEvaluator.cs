@@ -88,6 +88,8 @@ internal class PositionRuleEvaluator : PostureRuleChecker
             return false;
 
         var scope = rule.Scope ?? ShoulderByAvg(human.Keypoints);
+        if (scope < 0)
+            return false;
 
         var result = false;
         switch (rule.Position)
