@@ -114,6 +114,20 @@ public class SportTests
         Assert.False(sport.IsCounting);
     }
 
+    [Theory]
+    [InlineData("squat", "squat")]
+    [InlineData("squat-horse", "horse-stance")]
+    public void SquatAndSquatHorse_ThresholdSetLaterJudgesTheArms(string key, string rule)
+    {
+        var armsRaised20 = Poses.Side(("nose", 260, 170), ("shoulder", 240, 220), ("elbow", 296.4f, 199.5f), ("wrist", 352.8f, 179f),
+            ("hip", 240, 350), ("knee", 320, 350), ("ankle", 320, 430));
+        var sport = SportBase.Create(key);
+        var calculator = PostureCalculate.CreateCalculator();
+        Assert.True(calculator.Calculating(armsRaised20, sport.Rules[rule]));
+        ((dynamic)sport).Threshold = 10f;
+        Assert.False(calculator.Calculating(armsRaised20, sport.Rules[rule]));
+    }
+
     [Fact]
     public void SquatHorse_TimesWhileTheStanceHolds()
     {

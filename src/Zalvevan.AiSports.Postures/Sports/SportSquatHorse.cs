@@ -43,7 +43,7 @@ namespace Zalvevan.AiSports.Postures.Sports
         /// <summary>
         /// 计算阈值
         /// </summary>
-        public float Threshold { get => _threshold; set => _threshold = value; }
+        public float Threshold { get => _threshold; set { _threshold = value; InitializeRules(); } }
 
         private void InitializeRules()
         {
