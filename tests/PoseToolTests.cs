@@ -27,6 +27,7 @@ public class PoseToolTests
         Assert.Equal(cx + (100 - cy), Point(turned, "nose").X, 2);
         Assert.Equal(cy, Point(turned, "nose").Y, 2);
         Assert.Equal(Point(standing, "nose").X, Point(rotator.Rotate(standing, 0.5f), "nose").X);
+        Assert.Equal(Point(standing, "nose").X, Point(rotator.Rotate(standing, 200), "nose").X);
 
         var upright = rotator.RotateToUpright(turned);
         var uprightBox = upright.GetBodyRange();

@@ -77,7 +77,7 @@ internal class HumanRotator : IHumanRotator
         }
 
         var clone = human.Clone();
-        if (Math.Abs(angle) < 1 || angle < -180 || float.IsNaN(angle))
+        if (Math.Abs(angle) < 1 || Math.Abs(angle) > 180 || float.IsNaN(angle))
         {
             return clone;
         }
