@@ -97,17 +97,16 @@ public class PoseToolTests
         using (var blue = new Image<Rgba32>(480, 640, new Rgba32(0, 0, 255)))
             blue.SaveAsPng(sampleFile);
         var standing = Poses.Standing();
-        var result = PostureCalculate.CreatePoseComparer().Comparing(standing, standing);
+        var result = PostureCalculate.CreatePoseComparer().Comparing(standing, standing, CameraViews.Left);
         var renderer = PostureCalculate.CreateSimilarityRenderer();
 
         using var stream = renderer.Drawing(standardFile, standing, sampleFile, standing, result);
         using var picture = Image.Load<Rgba32>(stream);
         Assert.Equal(960, picture.Width);
-        Assert.Equal(640 + result.Parts.Count * 28 + 12, picture.Height);
+        var lastTextRow = Enumerable.Range(640, picture.Height - 640).Last(y => Enumerable.Range(0, 480).Any(x => picture[x, y] == new Rgba32(0, 0, 0)));
+        Assert.True(lastTextRow < picture.Height - 1, "the last part's line is cut off");
         Assert.Equal(new Rgba32(255, 0, 0), picture[10, 10]);
         Assert.Equal(new Rgba32(0, 0, 255), picture[490, 10]);
-        var textArea = Enumerable.Range(640, picture.Height - 640).SelectMany(y => Enumerable.Range(0, 300).Select(x => picture[x, y]));
-        Assert.Contains(new Rgba32(0, 0, 0), textArea);
 
         Assert.Throws<FileNotFoundException>(() => renderer.Drawing(standardFile + ".gone", standing, sampleFile, standing, result));
         Assert.Throws<ArgumentNullException>(() => renderer.Drawing("", standing, sampleFile, standing, result));

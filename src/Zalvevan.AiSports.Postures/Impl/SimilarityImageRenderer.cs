@@ -156,7 +156,7 @@ namespace PostureRules
             var width = standardHuman.Width + sampleHuman.Width;
 
             int maxLocY = int.Max((int)Math.Round(standardHuman.Height, 0), (int)Math.Round(sampleHuman.Height, 0));
-            var height = maxLocY + (similarityResult.Parts!.Count * 28) + 12;
+            var height = maxLocY + ((similarityResult.Parts!.Count + 1) * 28) + 12;
 
             using var image = new Image<Rgba32>((int)width, height);
             image.Mutate(x =>
