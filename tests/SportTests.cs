@@ -49,12 +49,12 @@ public class SportTests
     {
         var skipping = Poses.Standing().With("left_wrist", 330, 240).With("right_wrist", 150, 240);
         var sport = Started("rope-skipping");
-        var frames = new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => skipping.Shift(0, dy)).ToArray();
-        Assert.Equal(2, Feed(sport, frames));
+        var hops = new[] { 0, -40, 0, -40, 0, -40, 0, -40 };
+        Assert.Equal(2, Feed(sport, hops.Select(dy => skipping.Shift(0, dy)).ToArray()));
         Assert.Equal(2, sport.Counts);
         var oneArm = Poses.Standing().With("left_wrist", 330, 240);
-        Assert.Equal(2, Feed(Started("rope-skipping"), new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => oneArm.Shift(0, dy)).ToArray()));
-        Assert.Equal(0, Feed(Started("rope-skipping"), new[] { 0, -40, 0, -40, 0, -40, 0, -40 }.Select(dy => Poses.Standing().Shift(0, dy)).ToArray()));
+        Assert.Equal(2, Feed(Started("rope-skipping"), hops.Select(dy => oneArm.Shift(0, dy)).ToArray()));
+        Assert.Equal(0, Feed(Started("rope-skipping"), hops.Select(dy => Poses.Standing().Shift(0, dy)).ToArray()));
     }
 
     [Fact]
